@@ -1,0 +1,52 @@
+using System;
+using System.Diagnostics;
+
+namespace ConciergeApp
+{
+	/// <summary>
+	/// DirectXのロガークラス
+	/// </summary>
+	class DirectXLoggers
+	{
+		/// <summary>
+		/// コンストラクタ
+		/// </summary>
+		public DirectXLoggers()
+		{
+		}
+		
+		/// <summary>InfoLog出力する</summary>
+		public void Info()
+		{
+			// コマンド
+			string command = "dxdiag";
+
+			// 出力ファイルのパス
+			string m_filePath = Environment.GetEnvironmentVariable(Properties.Settings.Default.LocalUserAppDataPathWithoutVersion) + "\\DxDiag.log";
+
+			// ProcessStartInfo
+			ProcessStartInfo startInfo = new ProcessStartInfo()
+			{
+				FileName = command,
+				CreateNoWindow = true,
+				UseShellExecute = false,
+				RedirectStandardOutput = true,
+				Arguments = "/t \"" + m_filePath + "\""
+			};
+
+			// The process is started without waiting or disposing; dxdiag writes its report to the
+			// file on its own afterwards.
+			Process proc = new Process();
+			proc.StartInfo = startInfo;
+
+			//DxDiagの記録。
+			try
+			{
+				proc.Start();
+			}
+			catch(Exception)
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System.Windows;
+using WinForm = System.Windows.Forms;
+
+namespace ConciergeApp.UI.Helper
+{
+	class WindowLocationHelper
+	{
+		/// <summary>
+		/// ウィンドウ座標をカーソル位置へ移動
+		/// </summary>
+		/// <param name="targetWindow">移動ウィンドウ</param>
+		/// <param name="adjustPositionX">移動量X</param>
+		/// <param name="adjustPositionY">移動量Y</param>
+		public static void moveWindowToCursor(Window targetWindow , int adjustPositionX = 0 , int adjustPositionY = 0)
+		{
+			// Cursor.Position is in screen pixels but is assigned directly as WPF units, so the
+			// offsets are not scaled for DPI.
+			System.Drawing.Point p = WinForm.Cursor.Position;
+			int pointX = p.X + adjustPositionX;
+			int pointY = p.Y + adjustPositionY;
+
+			targetWindow.Left = pointX;
+			targetWindow.Top = pointY;
+		}
+	}
+}

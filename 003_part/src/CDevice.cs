@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using log4net;
+
+public partial class CDevice
+{
+ public class CList : List<CDevice>
+ {
+  protected List<string> names;
+
+  public CList()
+		{
+			names = null;
+		}
+
+  /// <summary>
+  /// Duplicate names get a numbered suffix so every entry is unique. For example, "Mic", "Mic" and
+  /// "Mic" become "Mic", "Mic(1)" and "Mic(2)".
+  /// </summary>
+  public void Add(string name, string path)
+		{
+			// The name list is created on first use.
+			if (names == null)
+			{
+				names = new List<string>();
+			}
+			string text = name;
+			int num = 1;
+			if (names.Contains(name))
+			{
+				do
+				{
+					text = string.Format("{0}({1})", name, num);
+					num++;
+				}
+				while (names.Contains(text));
+			}
+			CDevice item = new CDevice(text, path);
+			Add(item);
+			names.Add(text);
+		}
+ }
+
+ protected string m_name;
+
+ protected string m_path;
+
+ private static ILog log;
+
+ internal CDevice(string name, string path)
+	{
+		m_name = name;
+		m_path = path;
+	}
+
+	public static CList getSpeakerList()
+	{
+		// eRender selects output endpoints, and eCapture selects input endpoints.
+		return getSoundDeviceList(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001.eRender);
+	}
+
+	public static CList getMicList()
+	{
+		return getSoundDeviceList(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001.eCapture);
+	}
+
+	public string Name
+	{
+		get
+		{
+			return m_name;
+		}
+	}
+
+	public string Path
+	{
+		get
+		{
+			return m_path;
+		}
+	}
+
+	static CDevice()
+	{
+		log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+	}
+}
