@@ -5,6 +5,7 @@ using System.Security;
 using vc;
 using vc_cli;
 using util_cli;
+namespace vc_cli;
 internal partial class Module1
 {
     /// <summary>

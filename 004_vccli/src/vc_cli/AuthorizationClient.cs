@@ -112,6 +112,18 @@ namespace vc_cli
             ReleaseUnmanagedResources();
         }
 
+        /// <summary>
+        /// Destroys the native client once; a second call finds the pointer cleared.
+        /// </summary>
+        unsafe private void ReleaseUnmanagedResources()
+        {
+            if (null != m_vcAuthorizationClient)
+            {
+                vc.Client.destroy(m_vcAuthorizationClient);
+                m_vcAuthorizationClient = null;
+            }
+        }
+
         #region IDisposable_pattern
         /// <summary>
         /// Runs only when Dispose was never called, and then releases native resources on the

@@ -410,18 +410,21 @@ namespace vc_cli
 			    // to be freed.
 			    vc_cli.Module1.vcc_Conference_unset_GetAttendeeListCallback(m_getAttendeeListCallback);
 			    vc_cli.Module1.delete(m_getAttendeeListCallback);
+			    m_getAttendeeListCallback = null;
             }
 
             if (null != m_shareStatusAddCallback)
             {
 			    vc_cli.Module1.vcc_Conference_unset_AddShareCallback(m_shareStatusAddCallback);
 			    vc_cli.Module1.delete(m_shareStatusAddCallback);
+			    m_shareStatusAddCallback = null;
             }
 
             if (null != m_shareStatusRemoveCallback)
             {
 			    vc_cli.Module1.vcc_Conference_unset_RemoveShareCallback(m_shareStatusRemoveCallback);
 			    vc_cli.Module1.delete(m_shareStatusRemoveCallback);
+			    m_shareStatusRemoveCallback = null;
             }
         }
 

@@ -16,6 +16,11 @@ namespace vc_cli
         {
             return HResult;
         }
+
+        internal RecorderException(string message, int hResult) : base(message)
+        {
+            HResult = hResult;
+        }
     }
 
     /// <summary>
@@ -30,6 +35,90 @@ namespace vc_cli
         /// Holds each listener at most once; membership is decided by the listener's Equals.
         /// </summary>
         protected IList<RecordListener> m_listeners;
+
+        /// <summary>
+        /// Registers a native listener whose root points back at this recorder.
+        /// </summary>
+        internal unsafe Recorder(vc.Recorder* recorder)
+        {
+            m_vcRecorder = recorder;
+            m_listeners = new List<RecordListener>();
+            m_recorderListener = (RecordListenerImpl*)Module1.@new(8);
+            Module1.InitRecorderRoot((ci*)((byte*)m_recorderListener + 4), this);
+            vc.Recorder.setListener(m_vcRecorder, m_recorderListener);
+        }
+
+        /// <summary>
+        /// <para>English:Start recording.</para>
+        /// <para>Japanese: 録画開始。</para>
+        /// </summary>
+        public unsafe void start(RecorderSourceType sourceType, EncodingAttribute encodingAttr, string fileName, bool autoRecord)
+        {
+            vc.Recorder.EncodingAttribute attr;
+            Module1.InitEncodingAttribute(&attr, (vc.Recorder.FileType)encodingAttr.fileType, encodingAttr.audioBitRate);
+            attr.videoFrameSize.width = encodingAttr.videoFrameSize.width;
+            attr.videoFrameSize.height = encodingAttr.videoFrameSize.height;
+            attr.videoBitRate = encodingAttr.videoBitRate;
+            attr.videoQualityVsSpeed = encodingAttr.videoQualityVsSpeed;
+            attr.recordingLayout = (int)encodingAttr.recordingLayout;
+            attr.videoSourceType = (vc.Recorder.VideoSourceType)encodingAttr.videoSourceType;
+            attr.useHardwareEncoder = encodingAttr.useHardwareEncoder;
+            fixed (char* name = fileName ?? "")
+            {
+                vc.Recorder.start(m_vcRecorder, (int)sourceType, &attr, name, autoRecord);
+            }
+        }
+
+        /// <summary>
+        /// <para>English:Stop recording.</para>
+        /// <para>Japanese: 録画停止。</para>
+        /// </summary>
+        public unsafe void stop()
+        {
+            vc.Recorder.stop(m_vcRecorder);
+        }
+
+        /// <summary>
+        /// The native callbacks convert their arguments and tell every listener, on a copy of the
+        /// list so that a listener may remove itself.
+        /// </summary>
+        internal void onRecordingStarted()
+        {
+            foreach (RecordListener listener in new List<RecordListener>(m_listeners)) listener.onRecordingStarted();
+        }
+
+        internal unsafe void onRecordingCompleted(char* fileName)
+        {
+            string name = new string(fileName);
+            foreach (RecordListener listener in new List<RecordListener>(m_listeners)) listener.onRecordingCompleted(name);
+        }
+
+        internal unsafe void onRecordingError(vc.RecorderException* ex)
+        {
+            RecorderException error = new RecorderException(new string((char*)ex), Module1.GetRecorderErrorCode(ex));
+            foreach (RecordListener listener in new List<RecordListener>(m_listeners)) listener.onRecordingError(error);
+        }
+
+        internal unsafe void onRecordingVideoFrameChanged(vc.Recorder.EncodingAttribute.Size* frameSize, vc.Recorder.VideoSourceType videoSourceType, bool frameMismatch)
+        {
+            EncodingAttribute.Size size = new EncodingAttribute.Size(*(int*)frameSize, *(int*)((byte*)frameSize + 4));
+            foreach (RecordListener listener in new List<RecordListener>(m_listeners)) listener.onRecordingVideoFrameChanged(size, (VideoSourceType)videoSourceType, frameMismatch);
+        }
+
+        /// <summary>
+        /// Detaches and frees the native listener once; the native recorder belongs to the conference.
+        /// </summary>
+        unsafe private void ReleaseUnManageResources()
+        {
+            RecordListenerImpl* temp = m_recorderListener;
+            if (null != temp)
+            {
+                vc.Recorder.setListener(m_vcRecorder, null);
+                Module1.DeleteRecordListener(temp, 1);
+                m_recorderListener = null;
+                m_vcRecorder = null;
+            }
+        }
 
         /// <summary>
         /// <para>English:Add a recording Recorder's listener.</para>

@@ -15,6 +15,18 @@ namespace vc_cli
         private void Release() => ayc();
 
         /// <summary>
+        /// Destroys the native client once; a second call finds the pointer cleared.
+        /// </summary>
+        private unsafe void ayc()
+        {
+            if (null != m_vcInformationURIClient)
+            {
+                global::vc.Client.destroy(m_vcInformationURIClient);
+                m_vcInformationURIClient = null;
+            }
+        }
+
+        /// <summary>
         /// U1 marshals the flag as a one-byte bool instead of the default four-byte Win32 BOOL.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
@@ -93,6 +105,52 @@ namespace vc_cli
         private unsafe LogUploadClientCallback* m_logUploadCallback;
 
         private void Release() => aym();
+
+        /// <summary>
+        /// <para>English:Creates a client that uploads log files for the user of the token.</para>
+        /// <para>Japanese:トークンのユーザーのログファイルを送信するクライアントを作成。</para>
+        /// </summary>
+        public unsafe LogUploadClient(AuthToken authToken, HttpProxySetting proxySetting)
+        {
+            fixed (char* token = authToken.getAccessToken() ?? "")
+            fixed (char* host = proxySetting == null ? "" : proxySetting.getHost())
+            {
+                m_vcLogUploadClient = global::vc.LogUploadClient.create(token, host, proxySetting == null ? 0 : proxySetting.getPort(), proxySetting != null && proxySetting.isEnabled());
+            }
+            m_logUploadCallback = Module1.vcc_createLogUploadCallback();
+        }
+
+        /// <summary>
+        /// <para>English:Uploads the files; the callback is told the progress, then finished or the error.</para>
+        /// <para>Japanese:ファイルを送信する。進捗、完了またはエラーをコールバックに通知。</para>
+        /// </summary>
+        public unsafe void upload(string[] filePaths, LogUploadClient.Callback callback)
+        {
+            Module1.SetLogUploadCallback((ce*)((byte*)m_logUploadCallback + 4), callback);
+            char** paths = Module1.AllocStrings(filePaths);
+            try
+            {
+                global::vc.LogUploadClient.upload(m_vcLogUploadClient, paths, filePaths.Length, m_logUploadCallback);
+            }
+            finally
+            {
+                Module1.FreeStrings(paths, filePaths.Length);
+            }
+        }
+
+        private unsafe void aym()
+        {
+            if (null != m_logUploadCallback)
+            {
+                Module1.DeleteLogUploadCallback(m_logUploadCallback, 1);
+                m_logUploadCallback = null;
+            }
+            if (null != m_vcLogUploadClient)
+            {
+                global::vc.Client.destroy(m_vcLogUploadClient);
+                m_vcLogUploadClient = null;
+            }
+        }
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
@@ -353,6 +411,15 @@ namespace vc_cli
 
         private void Release() => ayw();
 
+        private unsafe void ayw()
+        {
+            if (null != m_vcStatusLogURIClient)
+            {
+                global::vc.Client.destroy(m_vcStatusLogURIClient);
+                m_vcStatusLogURIClient = null;
+            }
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
         {
@@ -579,6 +646,10 @@ namespace vc_cli
         /// MixedVideo is 24 (8 | 16), and HasFlag(MixedVideo) needs both Camera and OtherVideo.
         /// </summary>
         MixedVideo = Camera | OtherVideo,
+        /// <summary>
+        /// The whole conference: every audio and every video source.
+        /// </summary>
+        CONFERENCE = MixedAudio | MixedVideo,
     }
 }
 
