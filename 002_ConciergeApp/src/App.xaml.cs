@@ -67,6 +67,8 @@ namespace ConciergeApp
             // reach the fatal handler.
             AppDomain.CurrentDomain.UnhandledException += handleUnhandledException;
 
+            // The states close one window before opening the next, so only UIExitApplication ends the program.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
             appContext = new AppContext();
             string timeDifferenceStr = string.Empty;
             try

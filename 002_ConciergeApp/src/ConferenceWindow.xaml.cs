@@ -9,11 +9,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using ConciergeApp.UI;
 using log4net;
-using VirtualDesktop;
-using ConciergeApp.States.Event;
+using static ConciergeApp.States.Event;
 using ConciergeApp.UI.Popups;
 using ConciergeApp.UI.DigitalCanvas;
-using ConciergeApp.Common.CacheData;
 
 namespace ConciergeApp
 {
@@ -109,7 +107,7 @@ namespace ConciergeApp
         }
 
         public ConferenceWindow(IAppContext appContext, IConferenceAttributes confAttributes, IConferenceCameraAttributes confCameraAttribute)
-            : base(appContext)
+            : base(appContext, null)
         {
             InitializeComponent();
             DataContext = this;
@@ -118,6 +116,7 @@ namespace ConciergeApp
             ConfAttributes = confAttributes;
             ConfCameraAttributes = confCameraAttribute;
             LeaveCommand = new LeaveCommandImpl(appContext);
+            SettingCommand = new SettingCommanImpl(appContext, this);
 
             // Title has the form "<conference label> - <name>", with " (<skill>)" added only when
             // the skill name is not null, not empty and not "dummy".
@@ -457,6 +456,7 @@ namespace ConciergeApp
 
         // action
         public LeaveCommandImpl LeaveCommand { get; protected set; }
+        public SettingCommanImpl SettingCommand { get; protected set; }
         public class SettingCommanImpl : ICommand
         {
             private IAppContext appContext;
@@ -980,6 +980,18 @@ namespace ConciergeApp
             }else{
                 this.AppContext.triggerEvent(EventType.UIEndWriting);
             }
+        }
+
+        #endregion
+
+        #region 録画
+
+        private void onRecordingButtonClicked(object sender, RoutedEventArgs e)
+        {
+            if (log.IsInfoEnabled)
+                log.InfoFormat("ConferenceWindow Recording Button On Clicked. IsRecording:{0}", IsRecording);
+
+            AppContext.triggerEvent(IsRecording ? EventType.UIStopRecordingConference : EventType.UIStartRecordingConference);
         }
 
         #endregion

@@ -17,6 +17,7 @@ using vc_cli.AuthClient;
 
 namespace ConciergeApp.States
 {
+    using ProxySetting = RES.ProxySetting;
     /// <summary>
     /// Login sequence: web authentication, then session login, CID fetch, report send, update check
     /// and skill confirmation, then StandbyState.

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 using vc_cli;
 
 using ConciergeApp.Utility;
-using ConciergeApp.Loggers;
+using static ConciergeApp.Loggers;
 
 namespace ConciergeApp.States
 {
@@ -132,10 +132,10 @@ namespace ConciergeApp.States
                     // simply left to ring out on the caller side.
                     if (appContext.CurrentRequest.RequestType == "join_invitation")
                     {
-                        ConciergeApp.Utility.DirectMessage cancel = ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, appContext.CurrentRequest.RequestType, new SkillInfo(""), "cancel", "");
+                        ConciergeApp.Utility.DirectMessage cancelMessage = ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, appContext.CurrentRequest.RequestType, new SkillInfo(""), "cancel", "");
                         try
                         {
-                            appContext.Session.sendMessage(appContext.CurrentRequest.UserCid, cancel);
+                            appContext.Session.sendMessage(appContext.CurrentRequest.UserCid, cancelMessage);
                         }
                         catch (Exception ex)
                         {

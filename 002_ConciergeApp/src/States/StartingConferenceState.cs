@@ -4,7 +4,8 @@ using System.Linq;
 using log4net;
 
 using System.Windows.Threading;
-using ConciergeApp.Loggers;
+using static ConciergeApp.Loggers;
+using ConciergeApp.Utility;
 
 namespace ConciergeApp.States
 {
@@ -119,7 +120,7 @@ namespace ConciergeApp.States
                     if (request.from != appContext.CurrentRequest.UserCid)
                     {
                         ConciergeApp.Utility.DirectMessage updateData =
-                            ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, request.requestType, new ConciergeApp.Utility.SkillInfo(request.skill), "cancel", "");
+                            ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, request.requestType, new ConciergeApp.SkillInfo(request.skill), "cancel", "");
 
                         try
                         {

@@ -1,6 +1,4 @@
 using System;
-using ConciergeApp.Config;
-using ConciergeApp.Events.UI;
 
 namespace ConciergeApp.States
 {

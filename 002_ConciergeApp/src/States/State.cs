@@ -17,6 +17,20 @@ namespace ConciergeApp.States
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(State));
 
+        /// <summary>
+        /// 状態の種別
+        /// </summary>
+        public enum StateType
+        {
+            Initial,
+            Logout,
+            LoggingIn,
+            Standby,
+            Ringing,
+            StartingConference,
+            InConference
+        }
+
         public StateType Type { get; protected set; }
         protected IAppContext appContext;
         protected Properties.Settings settings;
@@ -125,7 +139,7 @@ namespace ConciergeApp.States
                 }
                 else
                 {
-                    if (cpce.appType == Utility.AppType.Staff &&
+                    if (cpce.appType == Utility.AppType.Concierge &&
                         appContext.CurrentPresenceType == Session.PresenceStateType.AWAY)
                     {
                         appContext.sendCurrentPresence();

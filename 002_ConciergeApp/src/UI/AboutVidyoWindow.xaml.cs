@@ -1,8 +1,6 @@
-using ConciergeApp.Command;
-using ConciergeApp.Helpers;
-using ConciergeApp.Loggers;
+using static ConciergeApp.Loggers;
 using ConciergeApp.States;
-using ConciergeApp.States.Event;
+using static ConciergeApp.States.Event;
 using System.Windows;
 using System.Windows.Controls;
 using System.Security.Cryptography;

@@ -1,5 +1,5 @@
 using ConciergeApp.States;
-using ConciergeApp.States.Event;
+using static ConciergeApp.States.Event;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using ConciergeApp.Helpers;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,4 +1,3 @@
-using ConciergeApp.Helpers;
 using System.Collections.Generic;
 using System.Windows;
 using ConciergeApp.UI.Helper;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using conciergeApp.Const;
 using System;
 using System.Runtime.InteropServices;
 using vc_cli;

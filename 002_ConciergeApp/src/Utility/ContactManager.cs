@@ -313,12 +313,13 @@ namespace ConciergeApp.Utility
         }
 
         /// <summary>
-        /// Ranks available above conferencing above offline: a single available value yields
-        /// available, otherwise a single conferencing value yields conferencing.
+        /// Ranks the presences of the skill's holders: available above conferencing above offline;
+        /// a single available holder yields available, otherwise a single conferencing one yields
+        /// conferencing.
         /// </summary>
         private void changePresenceBySkillWhetherPresenceSkill(string skill)
         {
-            IEnumerable<vc_cli.Session.PresenceStateType> pScore = contactList.Select(contact => contact.getPresenceType());
+            IEnumerable<vc_cli.Session.PresenceStateType> pScore = contactList.Where(contact => contact.hasSkill(skill)).Select(contact => contact.getPresenceType());
 
             if (pScore.Any(presence => presence == vc_cli.Session.PresenceStateType.PRESENCE_AVAILABLE))
             {

@@ -4,6 +4,7 @@ using System.Windows.Threading;
 using log4net;
 using System.Windows;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ConciergeApp.Tests")]
 
 namespace ConciergeApp.Utility
 {

@@ -22,5 +22,23 @@ namespace ConciergeApp.UI.Helper
 			targetWindow.Left = pointX;
 			targetWindow.Top = pointY;
 		}
+
+		/// <summary>
+		/// ウィンドウ座標を要素の左上へ移動
+		/// </summary>
+		/// <param name="targetWindow">移動ウィンドウ</param>
+		/// <param name="element">合わせる要素</param>
+		public static void moveWindowToElement(Window targetWindow, FrameworkElement element)
+		{
+			// An element not yet shown has no screen position; the next move or resize places it.
+			PresentationSource source = PresentationSource.FromVisual(element);
+			if (source == null)
+				return;
+
+			// PointToScreen gives device pixels; Left and Top are device-independent units.
+			Point p = source.CompositionTarget.TransformFromDevice.Transform(element.PointToScreen(new Point(0, 0)));
+			targetWindow.Left = p.X;
+			targetWindow.Top = p.Y;
+		}
 	}
 }

@@ -1,0 +1,12 @@
+namespace ConciergeApp {
+	/// <summary>
+	/// 会議中の画面シェアの状態。会議状態が持ち、会議ウィンドウとそのポップアップが読みます。
+	/// </summary>
+	public interface IConferenceAttributes {
+		/// <summary>自分が画面シェア中かどうか</summary>
+		bool IsScreenSharing { get; }
+
+		/// <summary>シェア中のウィンドウのID（画面全体のシェア・シェアなしのときは null）</summary>
+		string SharingScreenId { get; }
+	}
+}
