@@ -56,10 +56,5 @@ namespace ConciergeApp
 			IsEnabled = false;
 			AppContext.triggerEvent(new UIDoLoginEvent(null, EmailTextBox.Text, PasswordBox.Password));
 		}
-
-		private void onAboutButtonClick(object sender, RoutedEventArgs e)
-		{
-			new AboutVidyoWindow(AppContext, this).ShowDialog();
-		}
 	}
 }

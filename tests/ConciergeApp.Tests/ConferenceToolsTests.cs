@@ -11,54 +11,49 @@ namespace ConciergeApp.Tests
     public class ConferenceToolsTests
     {
         /// <summary>
-        /// Runs the dispatcher, so the timers tick, for the given time. After a stop it runs
-        /// briefly first, since a tick already queued may still arrive.
+        /// Runs the dispatcher, so the timers tick, until the condition holds (at most 10 s).
         /// </summary>
-        private static void runDispatcher(int ms)
+        private static void runDispatcherUntil(Func<bool> done)
         {
             DispatcherFrame frame = new DispatcherFrame();
-            DispatcherTimer stop = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(ms) };
-            stop.Tick += (s, e) => { stop.Stop(); frame.Continue = false; };
-            stop.Start();
+            DateTime deadline = DateTime.Now.AddSeconds(10);
+            DispatcherTimer check = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(10) };
+            check.Tick += (s, e) => { if (done() || DateTime.Now > deadline) { check.Stop(); frame.Continue = false; } };
+            check.Start();
             Dispatcher.PushFrame(frame);
         }
 
+        // Each handler keeps the timer that ticked it (the sender). Whether a stopped timer still
+        // runs is read from IsEnabled: counting ticks is not exact, since a tick queued before the
+        // stop may still arrive.
         [Fact]
         public void StoppingOneInvitationLeavesTheOtherRunningUntilTheTypeStops()
         {
-            int ticksA = 0, ticksB = 0;
-            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-a", 20, (s, e) => ticksA++);
-            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-b", 20, (s, e) => ticksB++);
-            runDispatcher(300);
-            Assert.True(ticksA > 0 && ticksB > 0);
+            DispatcherTimer timerA = null, timerB = null;
+            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-a", 20, (s, e) => timerA = (DispatcherTimer)s);
+            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-b", 20, (s, e) => timerB = (DispatcherTimer)s);
+            runDispatcherUntil(() => timerA != null && timerB != null);
+            Assert.NotSame(timerA, timerB);
+            Assert.True(timerA.IsEnabled && timerB.IsEnabled);
 
             TimerManager.stopTimerWithKey(TimerType.JoinInvitation, "cid-a");
-            runDispatcher(50);
-            int stoppedA = ticksA, runningB = ticksB;
-            runDispatcher(300);
-            Assert.Equal(stoppedA, ticksA);
-            Assert.True(ticksB > runningB);
+            Assert.False(timerA.IsEnabled);
+            Assert.True(timerB.IsEnabled);
 
             TimerManager.stopTimer(TimerType.JoinInvitation);
-            runDispatcher(50);
-            int stoppedB = ticksB;
-            runDispatcher(300);
-            Assert.Equal(stoppedB, ticksB);
+            Assert.False(timerB.IsEnabled);
         }
 
         [Fact]
         public void StopTimerStopsThePlainTimerOfTheType()
         {
-            int ticks = 0;
-            TimerManager.startTimer(TimerType.JoinInvitation, 20, (s, e) => ticks++);
-            runDispatcher(300);
-            Assert.True(ticks > 0);
+            DispatcherTimer timer = null;
+            TimerManager.startTimer(TimerType.JoinInvitation, 20, (s, e) => timer = (DispatcherTimer)s);
+            runDispatcherUntil(() => timer != null);
+            Assert.True(timer.IsEnabled);
 
             TimerManager.stopTimer(TimerType.JoinInvitation);
-            runDispatcher(50);
-            int stopped = ticks;
-            runDispatcher(300);
-            Assert.Equal(stopped, ticks);
+            Assert.False(timer.IsEnabled);
 
             // Stopping a key that was never started does nothing.
             TimerManager.stopTimerWithKey(TimerType.JoinInvitation, "never-started");

@@ -22,6 +22,7 @@ namespace ConciergeApp.UI
 		private const uint SC_CLOSE = 0x0000F060;
 		private const int WM_SHOWWINDOW = 0x00000018;
 		private const int WM_SYSKEYDOWN = 0x0104;
+		private const int WM_SYSCOMMAND = 0x0112;
 		private const int ALT_F4 = 115;
 		protected const int WM_DEVICECHANGE = 0x0219;
 		/// <summary>
@@ -473,6 +474,13 @@ namespace ConciergeApp.UI
 					// window.
 					handled = true;
 				}
+			// The title bar's close button asks the same way (owned windows have it greyed).
+			if (msg == WM_SYSCOMMAND && (wParam.ToInt32() & 0xFFF0) == SC_CLOSE)
+			{
+				if (AppContext.showPopupExit(this) == MessageBoxResult.OK)
+					AppContext.triggerEvent(EventType.UIExitApplication, null);
+				handled = true;
+			}
 			return IntPtr.Zero;
 		}
 

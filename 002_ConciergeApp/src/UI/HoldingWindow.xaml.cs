@@ -1,27 +1,20 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using ConciergeApp.UI.Helper;
 using static ConciergeApp.States.Event;
 
 namespace ConciergeApp.UI
 {
 	/// <summary>
 	/// ゲスト保留画面。会議映像の上に重ねて表示し、保留時間を数える。
-	/// The video area is a native window, so this is a separate owned window laid over the grid
-	/// rather than a child element of it.
 	/// </summary>
-	public partial class HoldingWindow : BaseWindow
+	public partial class HoldingWindow : OverlayWindow
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(HoldingWindow));
 
 		private readonly HoldingTimeObject holdingTimeObject = new HoldingTimeObject();
 
-		private FrameworkElement target;
-
 		public HoldingWindow(IAppContext appContext)
-			: base(appContext, null)
+			: base(appContext)
 		{
 			InitializeComponent();
 			DataContext = holdingTimeObject;
@@ -33,24 +26,18 @@ namespace ConciergeApp.UI
 		/// <param name="target">重ねる領域</param>
 		public void Show(Grid target)
 		{
-			this.target = target;
-			Owner = Window.GetWindow(target);
-			Owner.LocationChanged += onTargetMoved;
-			target.SizeChanged += onTargetMoved;
-
 			// Shown once so the window and JoinInvitationListBase get a screen position, then
 			// hidden until holding starts.
-			Show();
-			followTargetWindow();
+			base.Show(target);
 			Hide();
 		}
 
 		/// <summary>
 		/// 重ねる領域の位置と大きさに合わせる
 		/// </summary>
-		public void followTargetWindow()
+		public override void followTargetWindow()
 		{
-			WindowLocationHelper.moveWindowToElement(this, target);
+			base.followTargetWindow();
 			Width = target.ActualWidth;
 			Height = target.ActualHeight;
 		}
@@ -64,11 +51,6 @@ namespace ConciergeApp.UI
 			holdingTimeObject.Start();
 		}
 
-		private void onTargetMoved(object sender, EventArgs e)
-		{
-			followTargetWindow();
-		}
-
 		/// <summary>
 		/// 保留解除ボタンクリック
 		/// </summary>
@@ -80,11 +62,6 @@ namespace ConciergeApp.UI
 			holdingTimeObject.End();
 			Visibility = Visibility.Hidden;
 			AppContext.triggerEvent(EventType.UIEndHolding, null);
-		}
-
-		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
-		{
-			// Stays over the video area; not dragged.
 		}
 	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
-using ConciergeApp.UI.Helper;
 using ConciergeApp.Utility;
 using static ConciergeApp.States.Event;
 
@@ -12,7 +10,7 @@ namespace ConciergeApp.UI
 	/// <summary>
 	/// 会議に招待できる同僚の一覧。招待と招待取消を通知し、応答のない招待はタイマーで取り消す。
 	/// </summary>
-	public partial class JoinInvitationListWindow : BaseWindow
+	public partial class JoinInvitationListWindow : OverlayWindow
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(JoinInvitationListWindow));
 
@@ -20,8 +18,6 @@ namespace ConciergeApp.UI
 		/// 招待中の連絡先ID。招待タイマーと同じく、一覧を閉じても残る。
 		/// </summary>
 		private static readonly HashSet<string> invitingContactIds = new HashSet<string>();
-
-		private FrameworkElement target;
 
 		/// <summary>
 		/// 一覧の1行
@@ -33,41 +29,12 @@ namespace ConciergeApp.UI
 		}
 
 		public JoinInvitationListWindow(IAppContext appContext)
-			: base(appContext, null)
+			: base(appContext)
 		{
 			InitializeComponent();
 			// Built at each opening. No contact listener is added: removing one would also stop the
 			// contact manager's presence updates for the whole application.
 			refreshList();
-		}
-
-		/// <summary>
-		/// 指定要素の位置に表示する
-		/// </summary>
-		/// <param name="target">表示位置の要素</param>
-		public void Show(FrameworkElement target)
-		{
-			this.target = target;
-			Window targetWindow = Window.GetWindow(target);
-			Owner = targetWindow;
-			targetWindow.LocationChanged += onTargetMoved;
-			Closed += (object sender, EventArgs e) => targetWindow.LocationChanged -= onTargetMoved;
-
-			Show();
-			followTargetWindow();
-		}
-
-		/// <summary>
-		/// 表示位置の要素に合わせる
-		/// </summary>
-		public void followTargetWindow()
-		{
-			WindowLocationHelper.moveWindowToElement(this, target);
-		}
-
-		private void onTargetMoved(object sender, EventArgs e)
-		{
-			followTargetWindow();
 		}
 
 		/// <summary>
@@ -133,11 +100,6 @@ namespace ConciergeApp.UI
 			JoinInvitationButtonWindow buttonWindow = new JoinInvitationButtonWindow(AppContext);
 			buttonWindow.Show(target);
 			Close();
-		}
-
-		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
-		{
-			// Stays at its place over the video area; not dragged.
 		}
 	}
 }

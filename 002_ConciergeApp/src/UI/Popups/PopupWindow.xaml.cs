@@ -28,6 +28,14 @@ namespace ConciergeApp.UI.Popups
 		/// </summary>
 		public showDialogCommand Command { get; set; }
 
+		/// <summary>
+		/// OK・キャンセルで閉じる（閉じるボタンは使わない）
+		/// </summary>
+		protected override bool IsCloseButtonEnabled
+		{
+			get { return false; }
+		}
+
 		private static string getIconText(IconType iconType)
 		{
 			switch (iconType)

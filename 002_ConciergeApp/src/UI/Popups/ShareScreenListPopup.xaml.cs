@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using ConciergeApp.States;
 using static ConciergeApp.States.Event;
 
@@ -12,11 +11,9 @@ namespace ConciergeApp.UI.Popups
 	/// <summary>
 	/// 画面シェア対象の一覧（画面全体、開いているウィンドウ、手書きキャンバス、シェア終了）
 	/// </summary>
-	public partial class ShareScreenListPopup : Popup
+	public partial class ShareScreenListPopup : ListPopup
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(ShareScreenListPopup));
-
-		private readonly IAppContext appContext;
 
 		public ShareScreenListPopup(IAppContext appContext, IConferenceAttributes confAttributes)
 		{
@@ -41,26 +38,9 @@ namespace ConciergeApp.UI.Popups
 				EndSharingItem.Visibility = Visibility.Collapsed;
 		}
 
-		/// <summary>
-		/// ボタンの上に開く
-		/// </summary>
-		public void Show(Button target)
+		protected override bool select(object selected)
 		{
-			PlacementTarget = target;
-			IsOpen = true;
-		}
-
-		public void Close()
-		{
-			IsOpen = false;
-		}
-
-		private void onShareScreenListBoxSelectionChanged(object sender, SelectionChangedEventArgs e)
-		{
-			ListBoxItem item = ShareScreenListBox.SelectedItem as ListBoxItem;
-			if (item == null)
-				return;
-
+			ListBoxItem item = (ListBoxItem)selected;
 			if (log.IsInfoEnabled)
 				log.InfoFormat("ShareScreenList selected: {0}", item.Content);
 
@@ -72,8 +52,7 @@ namespace ConciergeApp.UI.Popups
 				appContext.triggerEvent(EventType.UIEndScreenSharing, null);
 			else
 				appContext.triggerEvent(new UIStartScreenSharingEvent((string)item.Tag));
-
-			Close();
+			return true;
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using ConciergeApp.Utility;
 using Target = ConciergeApp.Utility.SwitchCameraListItemModel.SwitchCameraTarget;
 
@@ -9,11 +7,10 @@ namespace ConciergeApp.UI.Popups
 	/// <summary>
 	/// 自分のカメラの切り替え一覧（使用中のカメラ、他のカメラ、カメラオフ）
 	/// </summary>
-	public partial class SwitchCameraListPopup : Popup
+	public partial class SwitchCameraListPopup : ListPopup
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(SwitchCameraListPopup));
 
-		private readonly IAppContext appContext;
 		private readonly Properties.Settings settings = Properties.Settings.Default;
 
 		public SwitchCameraListPopup(IAppContext appContext, IConferenceCameraAttributes confCameraAttributes)
@@ -33,28 +30,11 @@ namespace ConciergeApp.UI.Popups
 		}
 
 		/// <summary>
-		/// ボタンの上に開く
-		/// </summary>
-		public void Show(Button target)
-		{
-			PlacementTarget = target;
-			IsOpen = true;
-		}
-
-		public void Close()
-		{
-			IsOpen = false;
-		}
-
-		/// <summary>
 		/// 選んだカメラに切り替える。カメラのミュートは ConferenceWindow が設定変更から会議へ反映する。
 		/// </summary>
-		private void onCameraListBoxSelectionChanged(object sender, SelectionChangedEventArgs e)
+		protected override bool select(object selected)
 		{
-			SwitchCameraListItemModel item = CameraListBox.SelectedItem as SwitchCameraListItemModel;
-			if (item == null)
-				return;
-
+			SwitchCameraListItemModel item = (SwitchCameraListItemModel)selected;
 			if (log.IsInfoEnabled)
 				log.InfoFormat("SwitchCameraList selected: {0} ({1})", item.deviceName, item.switchCameraTarget);
 
@@ -73,12 +53,12 @@ namespace ConciergeApp.UI.Popups
 				{
 					if (log.IsErrorEnabled)
 						log.ErrorFormat("Exception on Conference.setCameraDevice(): {0}({1})", ex.GetType(), ex.Message);
-					return;
+					return false;
 				}
 				settings.CameraDevice = item.cameraType;
 				settings.CameraMute = false;
 			}
-			Close();
+			return true;
 		}
 	}
 }

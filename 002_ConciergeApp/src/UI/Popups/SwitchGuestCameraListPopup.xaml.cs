@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using ConciergeApp.Utility;
 using static ConciergeApp.States.Event;
 using Target = ConciergeApp.Utility.SwitchCameraListItemModel.SwitchCameraTarget;
@@ -10,11 +8,9 @@ namespace ConciergeApp.UI.Popups
 	/// <summary>
 	/// ゲストのカメラの切り替え一覧（メインカメラ、サブカメラ）
 	/// </summary>
-	public partial class SwitchGuestCameraListPopup : Popup
+	public partial class SwitchGuestCameraListPopup : ListPopup
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(SwitchGuestCameraListPopup));
-
-		private readonly IAppContext appContext;
 
 		public SwitchGuestCameraListPopup(IAppContext appContext, IConferenceCameraAttributes confCameraAttributes)
 		{
@@ -32,33 +28,16 @@ namespace ConciergeApp.UI.Popups
 		}
 
 		/// <summary>
-		/// ボタンの上に開く
-		/// </summary>
-		public void Show(Button target)
-		{
-			PlacementTarget = target;
-			IsOpen = true;
-		}
-
-		public void Close()
-		{
-			IsOpen = false;
-		}
-
-		/// <summary>
 		/// 選んだカメラへの切り替えを通知する（イベントの付加情報は選んだ項目）
 		/// </summary>
-		private void onCameraListBoxSelectionChanged(object sender, SelectionChangedEventArgs e)
+		protected override bool select(object selected)
 		{
-			SwitchCameraListItemModel item = CameraListBox.SelectedItem as SwitchCameraListItemModel;
-			if (item == null)
-				return;
-
+			SwitchCameraListItemModel item = (SwitchCameraListItemModel)selected;
 			if (log.IsInfoEnabled)
 				log.InfoFormat("SwitchGuestCameraList selected: {0} ({1})", item.deviceName, item.switchCameraTarget);
 
 			appContext.triggerEvent(EventType.UISwitchGuestCamera, item);
-			Close();
+			return true;
 		}
 	}
 }
