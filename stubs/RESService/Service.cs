@@ -149,10 +149,10 @@ namespace RESService
                     // stand-in logs in for a token.
                     string token = path.StartsWith("csp/") ? g.account.udc_id : newId();
                     if (!path.StartsWith("csp/")) tokens[token] = g.account;
-                    write(res, 200, new { access_token = token, token_type = "Bearer", refresh_token = newId(), expires_in = 3600 });
+                    write(res, 200, new { access_token = token });
                     break;
                 case "console/api/login_info":
-                    write(res, 200, new { who.name, who.mail_address });
+                    write(res, 200, new { who.name });
                     break;
                 case "console/api/client_info":
                     who.app_version = get(json.Deserialize<Dictionary<string, string>>(body), "app_version");

@@ -1,6 +1,7 @@
 // Stand-in for the native conference engine and recorder of the SDK: one conference per process,
 // bound to the session's user; calls with the RemoteParty accounts walk the conference listeners
-// through their callbacks; devices, mutes and view settings are kept as set; nothing is rendered.
+// through their callbacks; mutes, volumes, options and the video preference are kept as set, the
+// devices, view and log settings are taken and dropped; nothing is rendered.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,12 +32,9 @@ namespace vc
             internal Call call;
             internal bool[] mute = new bool[3];
             internal int[] volume = new int[3];
-            internal string[] device = { "", "", "" };
             internal Dictionary<Option, bool> options = new Dictionary<Option, bool>();
-            internal Dictionary<Text, string> texts = new Dictionary<Text, string>();
-            internal int preference, viewMode, share;
-            internal object[] settings = new object[5];
-            internal IntPtr window, shareWindow;
+            internal int preference, share;
+            internal IntPtr shareWindow;
             internal IntPtr recorder;
         }
 
@@ -307,39 +305,22 @@ namespace vc
             b->actualRecvBwMax = b->actualRecvBwVideo + b->actualRecvBwAudio;
         }
 
-        internal static unsafe void startConference(Conference* self, HWND__* window) => Service.get<State>(self).window = (IntPtr)window;
-        internal static unsafe void stopConference(Conference* self) => Service.get<State>(self).window = IntPtr.Zero;
-        internal static unsafe void setSize(Conference* self, int width, int height) => Service.get<State>(self).settings[0] = new[] { width, height };
+        internal static unsafe void startConference(Conference* self, HWND__* window) { }
+        internal static unsafe void stopConference(Conference* self) { }
+        internal static unsafe void setSize(Conference* self, int width, int height) { }
         internal static unsafe void setMute(Conference* self, Device device, bool on) => Service.get<State>(self).mute[(int)device] = on;
         internal static unsafe bool isMute(Conference* self, Device device) => Service.get<State>(self).mute[(int)device];
         internal static unsafe void setVolume(Conference* self, Device device, int volume) => Service.get<State>(self).volume[(int)device] = volume;
         internal static unsafe int getVolume(Conference* self, Device device) => Service.get<State>(self).volume[(int)device];
         internal static unsafe void setOption(Conference* self, Option option, bool on) => Service.get<State>(self).options[option] = on;
         internal static unsafe bool getOption(Conference* self, Option option) => Service.get<State>(self).options.TryGetValue(option, out bool on) && on;
-        internal static unsafe void setText(Conference* self, Text text, char* value) => Service.get<State>(self).texts[text] = new string(value);
+        internal static unsafe void setText(Conference* self, Text text, char* value) { }
         internal static unsafe void setVideoPreference(Conference* self, int preference) => Service.get<State>(self).preference = preference;
-        internal static unsafe void setViewMode(Conference* self, int viewMode) => Service.get<State>(self).viewMode = viewMode;
-
-        internal static unsafe bool setDevice(Conference* self, Device device, char* id, VCException* ex)
-        {
-            Service.get<State>(self).device[(int)device] = new string(id);
-            return true;
-        }
-
-        internal static unsafe void setImpulseNoiseReduction(Conference* self, bool enable, double thDeltaLpErr, double thDeltaPower, double reductionGain)
-        {
-            Service.get<State>(self).settings[1] = new object[] { enable, thDeltaLpErr, thDeltaPower, reductionGain };
-        }
-
-        internal static unsafe void setScreenOperationMode(Conference* self, bool shareScreenPopupDisabled, bool thetaDefaultMode, bool thetaAutoScroll, bool vr180Mode)
-        {
-            Service.get<State>(self).settings[2] = new[] { shareScreenPopupDisabled, thetaDefaultMode, thetaAutoScroll, vr180Mode };
-        }
-
-        internal static unsafe void setConfigLog(Conference* self, char* path, int size, int count, char* prefix, int level)
-        {
-            Service.get<State>(self).settings[3] = new object[] { new string(path), size, count, new string(prefix), level };
-        }
+        internal static unsafe void setViewMode(Conference* self, int viewMode) { }
+        internal static unsafe bool setDevice(Conference* self, Device device, char* id, VCException* ex) => true;
+        internal static unsafe void setImpulseNoiseReduction(Conference* self, bool enable, double thDeltaLpErr, double thDeltaPower, double reductionGain) { }
+        internal static unsafe void setScreenOperationMode(Conference* self, bool shareScreenPopupDisabled, bool thetaDefaultMode, bool thetaAutoScroll, bool vr180Mode) { }
+        internal static unsafe void setConfigLog(Conference* self, char* path, int size, int count, char* prefix, int level) { }
     }
 
     /// <summary>

@@ -15,11 +15,6 @@ namespace util_cli
             if (log.IsDebugEnabled) log.Debug(vc_cli.Module1.formatMessage(format, args));
         }
 
-        public void info(string format, params object[] args)
-        {
-            if (log.IsInfoEnabled) log.Info(vc_cli.Module1.formatMessage(format, args));
-        }
-
         public void error(string format, params object[] args)
         {
             if (log.IsErrorEnabled) log.Error(vc_cli.Module1.formatMessage(format, args));

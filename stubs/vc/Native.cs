@@ -82,7 +82,8 @@ namespace vc
     }
 
     /// <summary>
-    /// Uploads the named files to the service for the user of its token.
+    /// Reads the named files and reports each one sent for the user of its token; the service
+    /// in this process keeps nothing of them.
     /// </summary>
     public struct LogUploadClient
     {
@@ -102,7 +103,7 @@ namespace vc
                 vc_cli.Module1.OnLogUploadError(callback, &ex);
                 return;
             }
-            List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
+            List<int> sizes = new List<int>();
             int total = 0;
             for (int i = 0; i < count; i++)
             {
@@ -113,15 +114,13 @@ namespace vc
                     vc_cli.Module1.OnLogUploadError(callback, &ex);
                     return;
                 }
-                byte[] data = File.ReadAllBytes(path);
-                files.Add(new KeyValuePair<string, byte[]>(Path.GetFileName(path), data));
-                total += data.Length;
+                sizes.Add(File.ReadAllBytes(path).Length);
+                total += sizes[i];
             }
             int sent = 0;
-            foreach (KeyValuePair<string, byte[]> file in files)
+            foreach (int size in sizes)
             {
-                Service.uploads.Add(file);
-                sent += file.Value.Length;
+                sent += size;
                 vc_cli.Module1.OnLogUploadProgress(callback, sent, total);
             }
             vc_cli.Module1.OnLogUploadFinished(callback);
@@ -171,8 +170,7 @@ namespace vc
         internal static unsafe void login(Session* self, char* token)
         {
             string t = new string(token);
-            string cid;
-            enter(Service.get<SessionState>(self), Service.tokens.TryGetValue(t, out cid) ? cid : t, t.Length > 0);
+            enter(Service.get<SessionState>(self), t, t.Length > 0);
         }
 
         internal static unsafe void login(Session* self, char* cid, char* password)
@@ -246,10 +244,10 @@ namespace vc
             return loggedIn(s, ex) ? keep(s, s.account.cid) : null;
         }
 
-        internal static unsafe void setProxyConfiguration(Session* self, char* host, int port, bool enabled, char* user, char* password, bool authenticationEnabled)
-        {
-            Service.get<SessionState>(self).proxy = new object[] { new string(host), port, enabled, new string(user), authenticationEnabled };
-        }
+        /// <summary>
+        /// The service is in this process, so no connection goes through the proxy.
+        /// </summary>
+        internal static unsafe void setProxyConfiguration(Session* self, char* host, int port, bool enabled, char* user, char* password, bool authenticationEnabled) { }
 
         internal static unsafe bool changePresence(Session* self, int presence, char** keys, char** values, int count, VCException* ex)
         {

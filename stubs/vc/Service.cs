@@ -1,6 +1,6 @@
 // Stand-in for the video-conference service behind the native SDK: accounts, presence, contacts,
-// messages, calls and log uploads kept in this process. The token given at login names the
-// account (its cid), unless RemoteParty.grantToken maps it to another cid; an empty token is refused.
+// messages and calls kept in this process. The token given at login names the account (its cid);
+// an empty token is refused.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -28,7 +28,6 @@ namespace vc
         internal List<IntPtr> listeners = new List<IntPtr>();
         internal List<IntPtr> contactListeners = new List<IntPtr>();
         internal List<KeyValuePair<IntPtr, string>> handlers = new List<KeyValuePair<IntPtr, string>>();
-        internal object[] proxy;
         /// <summary>
         /// Native copies of returned strings, freed with the session.
         /// </summary>
@@ -54,9 +53,7 @@ namespace vc
         private static int nextId = 1;
         internal static List<SessionState> sessions = new List<SessionState>();
         internal static Dictionary<string, Account> accounts = new Dictionary<string, Account>();
-        internal static Dictionary<string, string> tokens = new Dictionary<string, string>();
         internal static List<Call> calls = new List<Call>();
-        internal static List<KeyValuePair<string, byte[]>> uploads = new List<KeyValuePair<string, byte[]>>();
 
         /// <summary>
         /// A native handle is 4 bytes holding the id of its state here.
@@ -265,14 +262,6 @@ namespace vc
         }
 
         /// <summary>
-        /// Lets a login with this token enter as cid.
-        /// </summary>
-        public static void grantToken(string token, string cid)
-        {
-            Service.tokens[token] = cid;
-        }
-
-        /// <summary>
         /// Messages sent to this party, each as { from, protocol, body }.
         /// </summary>
         public IList<string[]> getReceivedMessages() => received;
@@ -304,12 +293,6 @@ namespace vc
         public void addContact(string cid, string name)
         {
             string error = Service.requestContact(account, cid, name, "", account.name, "");
-            if (error != null) throw new InvalidOperationException(error);
-        }
-
-        public void acceptContactRequest(string cid)
-        {
-            string error = Service.answerContactRequest(account, cid, true);
             if (error != null) throw new InvalidOperationException(error);
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Windows machine behind 003's native calls: the audio endpoints, cameras and
 // stored credentials that the OS would report, set by a test or try, and what the stand-in's
-// sound output, windows and capture graphs were given. Nothing here reaches real hardware.
+// sound output was given. Nothing here reaches real hardware.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,19 +72,6 @@ namespace win32
 		}
 	}
 
-	/// <summary>A capture graph's state, as the stand-in DirectShow keeps it.</summary>
-	public class CaptureGraph
-	{
-		public Camera Source;
-		public bool Rendered;
-		public bool Running;
-		public IntPtr Owner;
-		public int Style;
-		public bool Visible;
-		public int Left, Top, Width, Height;
-		public bool Released;
-	}
-
 	public static class Machine
 	{
 		public static readonly List<AudioEndpoint> Speakers = new List<AudioEndpoint>();
@@ -93,9 +80,8 @@ namespace win32
 		public static readonly List<Credential> Credentials = new List<Credential>();
 		/// <summary>Every sound buffer created, the latest last.</summary>
 		public static readonly List<SoundBuffer> SoundBuffers = new List<SoundBuffer>();
-		public static readonly List<CaptureGraph> Graphs = new List<CaptureGraph>();
 
-		/// <summary>Forgets every device, credential, buffer and graph.</summary>
+		/// <summary>Forgets every device, credential and buffer.</summary>
 		public static void Clear()
 		{
 			Speakers.Clear();
@@ -103,7 +89,6 @@ namespace win32
 			Cameras.Clear();
 			Credentials.Clear();
 			SoundBuffers.Clear();
-			Graphs.Clear();
 		}
 	}
 }

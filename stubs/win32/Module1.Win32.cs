@@ -152,12 +152,6 @@ internal static unsafe partial class Module1
 			buffer.Info.Released = true;
 			Marshal.FreeHGlobal(buffer.Memory);
 		}
-		CaptureGraph graph = o as CaptureGraph;
-		if (graph != null)
-		{
-			graph.Running = false;
-			graph.Released = true;
-		}
 		return 0;
 	}
 
@@ -174,16 +168,12 @@ internal static unsafe partial class Module1
 		return e;
 	}
 
-	private class Window
-	{
-		public IntPtr Parent;
-		public uint Style;
-	}
+	private class Window { }
 
 	internal static HWND__* CreateWindowExW(uint exStyle, char* className, char* windowName, uint style,
 		int x, int y, int width, int height, HWND__* parent, void* menu, void* instance, void* param)
 	{
-		return (HWND__*)wrap(new Window { Parent = (IntPtr)parent, Style = style });
+		return (HWND__*)wrap(new Window());
 	}
 
 	internal static HWND__* GetDesktopWindow()
@@ -543,17 +533,18 @@ internal static unsafe partial class Module1
 		return S_OK;
 	}
 
-	// ---- DirectShow capture graph and video window ----
+	// ---- DirectShow capture graph and video window: the graph renders nowhere ----
+
+	private class CaptureGraph
+	{
+		public Camera Source;
+		public bool Rendered;
+	}
 
 	/// <summary>Stands for CoCreateInstance(CLSID_FilterGraph).</summary>
 	internal static int CreateFilterGraph(IGraphBuilder** graph)
 	{
-		CaptureGraph g = new CaptureGraph();
-		lock (Machine.Graphs)
-		{
-			Machine.Graphs.Add(g);
-		}
-		*graph = (IGraphBuilder*)wrap(g);
+		*graph = (IGraphBuilder*)wrap(new CaptureGraph());
 		return S_OK;
 	}
 
@@ -617,45 +608,40 @@ internal static unsafe partial class Module1
 		return S_OK;
 	}
 
-	private static int withGraph(void* p, Action<CaptureGraph> action)
+	/// <summary>The video window and control calls only check that they got a graph.</summary>
+	private static int withGraph(void* p)
 	{
-		CaptureGraph g = unwrap<CaptureGraph>(p);
-		if (g == null)
-		{
-			return E_POINTER;
-		}
-		action(g);
-		return S_OK;
+		return unwrap<CaptureGraph>(p) == null ? E_POINTER : S_OK;
 	}
 
 	internal static int IVideoWindow_put_Owner(IVideoWindow* window, IntPtr owner)
 	{
-		return withGraph(window, g => g.Owner = owner);
+		return withGraph(window);
 	}
 
 	internal static int IVideoWindow_put_WindowStyle(IVideoWindow* window, int style)
 	{
-		return withGraph(window, g => g.Style = style);
+		return withGraph(window);
 	}
 
 	internal static int IVideoWindow_put_Visible(IVideoWindow* window, int visible)
 	{
-		return withGraph(window, g => g.Visible = visible != 0);
+		return withGraph(window);
 	}
 
 	internal static int IVideoWindow_SetWindowPosition(IVideoWindow* window, int left, int top, int width, int height)
 	{
-		return withGraph(window, g => { g.Left = left; g.Top = top; g.Width = width; g.Height = height; });
+		return withGraph(window);
 	}
 
 	internal static int IMediaControl_Run(IMediaControl* control)
 	{
-		return withGraph(control, g => g.Running = true);
+		return withGraph(control);
 	}
 
 	internal static int IMediaControl_Stop(IMediaControl* control)
 	{
-		return withGraph(control, g => g.Running = false);
+		return withGraph(control);
 	}
 
 	// ---- credential store ----

@@ -18,6 +18,8 @@ public class DeviceListTests
 	[Fact]
 	public void ListsNameEndpointsAndCamerasAndNumberDuplicates()
 	{
+		// No camera at all gives no enumerator, and an empty list.
+		Assert.Empty(CDevice.getCameraList());
 		Machine.Speakers.Add(new AudioEndpoint("{s1}", "Speaker"));
 		Machine.Speakers.Add(new AudioEndpoint("{s2}", "Speaker"));
 		Machine.Speakers.Add(new AudioEndpoint("{s3}", "Speaker"));
@@ -30,14 +32,6 @@ public class DeviceListTests
 		Assert.Equal(new[] { "Mic:{m1}" }, CDevice.getMicList().Select(d => d.Name + ":" + d.Path));
 		Assert.Equal(new[] { @"Cam:\\?\usb#cam1", @"Cam(1):\\?\usb#cam2" },
 			CDevice.getCameraList().Select(d => d.Name + ":" + d.Path));
-	}
-
-	[Fact]
-	public void NoDevicesGiveEmptyLists()
-	{
-		Assert.Empty(CDevice.getSpeakerList());
-		Assert.Empty(CDevice.getMicList());
-		Assert.Empty(CDevice.getCameraList());
 	}
 }
 

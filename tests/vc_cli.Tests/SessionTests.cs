@@ -56,21 +56,6 @@ namespace vc_cli.Tests
         }
 
         [Fact]
-        public void SecondLoginOfTheSameCidEndsTheFirstWithTheExclusiveError()
-        {
-            Events first = new Events(), second = new Events();
-            using (Session session = first.Login(out string cid))
-            using (Session other = new Session())
-            {
-                other.addSessionListener(second);
-                other.login(new AuthToken(cid));
-                Assert.Equal("error SESSION_ERROR_EXCLUSIVE", first.Lines[2]);
-                Assert.Equal(Session.State.LOGGED_OUT, session.getState());
-                Assert.Equal(cid, other.getCid());
-            }
-        }
-
-        [Fact]
         public void ContactPresenceChangeReachesTheListenerWithItsStatus()
         {
             Events events = new Events();

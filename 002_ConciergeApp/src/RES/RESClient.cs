@@ -39,7 +39,6 @@ namespace RES
 
         #region Results of LoginAsConcierge
         public LoginInfo LoginInfo { get; private set; }
-        public AccountInfo AccountInfo { get; private set; }
         public Contacts Contacts { get; private set; }
         public ConciergeSkills ConciergeSkills { get; private set; }
         public UpdateInfo UpdateInfo { get; private set; }
@@ -77,7 +76,7 @@ namespace RES
         {
             LoginInfo info = autClient.LoginInfo(email, password);
             string token = info.access_token;
-            AccountInfo = autClient.UploadClientInfo(token, typeof(RESClient).Assembly.GetName().Version.ToString(), UPLOAD_RETRY_COUNT);
+            autClient.UploadClientInfo(token, typeof(RESClient).Assembly.GetName().Version.ToString(), UPLOAD_RETRY_COUNT);
             Contacts = GetJSON<Contacts>(aut.ConsoleUri + "/api/contacts", token, proxy);
             ConciergeSkills = GetJSON<ConciergeSkills>(aut.ConsoleUri + "/api/skills", token, proxy);
             UpdateInfo = GetJSON<UpdateInfo>(aut.ConsoleUri + "/api/update_info", token, proxy);

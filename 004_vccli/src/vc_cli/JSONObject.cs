@@ -38,8 +38,6 @@ namespace vc_cli
             return this;
         }
 
-        public bool has(string key) => m_members.Exists(m => m.Key == key);
-
         public bool hasString(string key) => get(key) is string;
 
         /// <summary>
@@ -51,8 +49,6 @@ namespace vc_cli
             if (s == null) throw new KeyNotFoundException(key);
             return s;
         }
-
-        public JSONObject getJSONObject(string key) => get(key) as JSONObject;
 
         private object get(string key)
         {

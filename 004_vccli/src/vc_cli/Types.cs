@@ -43,18 +43,14 @@ namespace vc_cli
         }
 
         private SessionError error;
-        private SessionDetailError detailError;
 
         public SessionException(SessionError error, SessionDetailError detailError, string detailMessage)
             : base(detailMessage)
         {
             this.error = error;
-            this.detailError = detailError;
         }
 
         public SessionError getError() => error;
-
-        public SessionDetailError getDetailError() => detailError;
     }
 
     /// <summary>
@@ -74,18 +70,14 @@ namespace vc_cli
         }
 
         private ConferenceError error;
-        private ConferenceDetailError detailError;
 
         public ConferenceException(ConferenceError error, ConferenceDetailError detailError, string detailMessage)
             : base(detailMessage)
         {
             this.error = error;
-            this.detailError = detailError;
         }
 
         public ConferenceError getError() => error;
-
-        public ConferenceDetailError getDetailError() => detailError;
     }
 
     /// <summary>

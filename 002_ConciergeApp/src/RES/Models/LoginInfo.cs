@@ -6,7 +6,6 @@ namespace RES.Models
     public class LoginInfo
     {
         public string name;         //!< ログインユーザ名
-        public string mail_address; //!< メールアドレス
         /// <summary>
         /// Not in the service's answer: set by the client from the sign-in (session cookie) and
         /// the token request.
