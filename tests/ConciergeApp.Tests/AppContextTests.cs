@@ -66,8 +66,9 @@ namespace ConciergeApp.Tests
                     DirectMessage.createOther(guestCid, "device_info").put("display_num", "2").put("main_camera", "Cam").put("sub_camera", "").ToString());
                 guest.sendMessage(me, DirectMessage.PROTOCOL, "{\"type\":\"start_holding\"}");
                 guest.sendMessage(me, "other", DirectMessage.createOther(guestCid, "end_holding").ToString());
+                guest.sendMessage(me, DirectMessage.PROTOCOL, DirectMessage.createJoinResponse(guestCid, new SkillInfo("A1"), "g2").ToString());
 
-                Assert.Equal(4, events.Count);
+                Assert.Equal(5, events.Count);
                 var call = Assert.IsType<SDKReceivedCallEvent>(events[0]);
                 Assert.Equal(guestCid, call.from);
                 Assert.Equal("skill", call.requestType);
@@ -79,6 +80,10 @@ namespace ConciergeApp.Tests
                 // A body without "from" takes the session's sender.
                 Assert.Equal(Event.EventType.SDKReceivedStartHolding, events[3].Type);
                 Assert.Equal(guestCid, events[3].AdditionalInfo);
+                // A join response hands on its body: the skill and guest to join with.
+                Assert.Equal(Event.EventType.SDKReceivedJoinResponse, events[4].Type);
+                var join = (JSONObject)events[4].AdditionalInfo;
+                Assert.Equal((guestCid, "A1", "g2"), (join.getString("from"), join.getString("skill"), join.getString("guest")));
             }
         }
 

@@ -52,7 +52,7 @@ namespace ConciergeApp.Tests
     {
         public const string SELF = "calls-c1", GUEST = "calls-g1", COLLEAGUE = "calls-c2";
         public readonly string dir = Path.Combine(Path.GetTempPath(), "calls-" + Guid.NewGuid().ToString("N"));
-        public vc.RemoteParty guest, colleague;
+        public vc.RemoteParty guest;
         public IAppContext context;
 
         public CallsFixture()
@@ -75,7 +75,7 @@ namespace ConciergeApp.Tests
         {
             var self = new vc.RemoteParty(SELF, "Alice");
             guest = new vc.RemoteParty(GUEST, "Bob");
-            colleague = new vc.RemoteParty(COLLEAGUE, "Carol");
+            var colleague = new vc.RemoteParty(COLLEAGUE, "Carol");
             foreach (var other in new[] { guest, colleague })
             {
                 self.addContact(other == guest ? GUEST : COLLEAGUE, "");
@@ -96,8 +96,7 @@ namespace ConciergeApp.Tests
 
     /// <summary>
     /// The rules that calls and the conference rest on: each request's presence rule, skill and
-    /// timeout, the recording's file name and free-space check, the service history, and the
-    /// join response read back by the message handler.
+    /// timeout, the recording's file name and free-space check and the service history.
     /// </summary>
     public class CallRulesTests : IClassFixture<CallsFixture>, IDisposable
     {
@@ -131,14 +130,16 @@ namespace ConciergeApp.Tests
         [Fact]
         public void EachRequestIsPossibleOnlyWhileTheCallerHasItsPresence()
         {
+            // ACTIVE is what a party standing by as acceptable sends (StandbyState): each request
+            // from such a party must go through.
             var expected = new List<Tuple<ServiceRequest, Presence[]>>
             {
-                Tuple.Create<ServiceRequest, Presence[]>(request("A1", "skill"), new[] { Presence.AVAILABLE }),
-                Tuple.Create<ServiceRequest, Presence[]>(request("", "appoint"), new[] { Presence.AVAILABLE }),
-                Tuple.Create<ServiceRequest, Presence[]>(request("", "join_invitation"), new[] { Presence.ON_LINE }),
+                Tuple.Create<ServiceRequest, Presence[]>(request("A1", "skill"), new[] { Presence.ACTIVE }),
+                Tuple.Create<ServiceRequest, Presence[]>(request("", "appoint"), new[] { Presence.ACTIVE }),
+                Tuple.Create<ServiceRequest, Presence[]>(request("", "join_invitation"), new[] { Presence.ACTIVE }),
                 Tuple.Create<ServiceRequest, Presence[]>(request("A1", "unknown"), new Presence[0]),
-                Tuple.Create<ServiceRequest, Presence[]>(new CallBackRequest(CallsFixture.GUEST, "A1", f.context, DateTime.Now), new[] { Presence.AVAILABLE }),
-                Tuple.Create<ServiceRequest, Presence[]>(new JoinRequest(CallsFixture.COLLEAGUE, "A1", f.context, DateTime.Now), new[] { Presence.ON_LINE }),
+                Tuple.Create<ServiceRequest, Presence[]>(new CallBackRequest(CallsFixture.GUEST, "A1", f.context, DateTime.Now), new[] { Presence.ACTIVE }),
+                Tuple.Create<ServiceRequest, Presence[]>(new JoinRequest(CallsFixture.COLLEAGUE, "A1", f.context, DateTime.Now), new[] { Presence.ACTIVE }),
             };
             foreach (var t in expected)
                 foreach (Presence p in Enum.GetValues(typeof(Presence)))
@@ -223,27 +224,6 @@ namespace ConciergeApp.Tests
             Assert.Equal(new[] { start.AddMinutes(3), start.AddHours(2) }, loaded.Select(r => r.EndTime));
             Assert.Equal(new[] { "Bob", "Bob" }, loaded.Select(r => r.Contact.Name));
             Assert.Equal(new[] { "A1", "" }, loaded.Select(r => r.Skill.Name));
-        }
-
-        [Fact]
-        public void JoinResponseIsReadBackWithTheSkillAndGuestToJoinWith()
-        {
-            var events = new List<Event>();
-            var handler = new SDKEventListener(events.Add);
-            f.context.Session.addMessageHandler(handler);
-            var message = DirectMessage.createJoinResponse(CallsFixture.COLLEAGUE, new SkillInfo("A1"), CallsFixture.GUEST);
-            try
-            {
-                f.colleague.sendMessage(CallsFixture.SELF, message.getProtocol(), message.ToString());
-            }
-            finally
-            {
-                f.context.Session.removeMessageHandler(handler);
-            }
-
-            Assert.Equal(Event.EventType.SDKReceivedJoinResponse, Assert.Single(events).Type);
-            var join = (JSONObject)events[0].AdditionalInfo;
-            Assert.Equal((CallsFixture.COLLEAGUE, "A1", CallsFixture.GUEST), (join.getString("from"), join.getString("skill"), join.getString("guest")));
         }
     }
 }

@@ -87,6 +87,8 @@ namespace ConciergeApp.States
         {
             try
             {
+                // The saved devices, volumes and mutes, which the window's buttons show, go in first.
+                appContext.setConferenceSettings();
                 appContext.Conference.startConference(window.VideoAreaHandle);
                 appContext.Conference.setSize((int)window.VideoArea.ActualWidth, (int)window.VideoArea.ActualHeight);
             }
