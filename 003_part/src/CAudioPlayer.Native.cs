@@ -15,7 +15,7 @@ public partial class CAudioPlayer
 	/// </summary>
 	private const int END_DELAY = 1;
 
-	private string m_DeviceName;
+	private string m_DevicePath;
 
 	private Guid m_DeviceGuid;
 
@@ -87,7 +87,7 @@ public partial class CAudioPlayer
 
 	private unsafe int FindDevice(Guid* guid, char* description, char* module, void* context)
 	{
-		if (guid != null && new string(description) == m_DeviceName)
+		if (guid != null && new string(module) == m_DevicePath)
 		{
 			m_DeviceGuid = *guid;
 			m_DeviceFound = true;
@@ -102,9 +102,12 @@ public partial class CAudioPlayer
 	/// </summary>
 	protected unsafe void OpenSoundOutputDevice(string deviceName)
 	{
-		m_DeviceName = deviceName;
+		// The name is the speaker list's (duplicates numbered); DirectSound names the device by its
+		// endpoint id, which is the list's path.
+		CDevice speaker = string.IsNullOrEmpty(deviceName) ? null : CDevice.getSpeakerList().Find(d => d.Name == deviceName);
+		m_DevicePath = speaker?.Path;
 		m_DeviceFound = false;
-		if (!string.IsNullOrEmpty(deviceName))
+		if (speaker != null)
 		{
 			checkResult(Module1.DirectSoundEnumerateW(FindDevice, null), "DirectSoundEnumerate");
 		}

@@ -98,16 +98,17 @@ public class AudioPlayerTests : IDisposable
 	[Fact]
 	public void PlayStreamsTheWaveRepeatedlyToTheNamedSpeakerUntilStop()
 	{
-		Machine.Speakers.Add(new AudioEndpoint("{a}", "Speaker A"));
-		Machine.Speakers.Add(new AudioEndpoint("{b}", "Speaker B"));
+		Machine.Speakers.Add(new AudioEndpoint("{a}", "Speaker"));
+		Machine.Speakers.Add(new AudioEndpoint("{b}", "Speaker"));
 		byte[] samples = Enumerable.Range(0, 1200).Select(i => (byte)(i * 7 % 251)).ToArray();
 		CAudioPlayer player = new CAudioPlayer();
 
-		player.play(writeWave(samples), "Speaker B");
+		// The setting holds the list's name: the second of two alike is "Speaker(1)".
+		player.play(writeWave(samples), "Speaker(1)");
 
 		Assert.True(player.IsPlay());
 		SoundBuffer buffer = Machine.SoundBuffers.Single();
-		Assert.Equal("Speaker B", buffer.Device.Name);
+		Assert.Equal("{b}", buffer.Device.Id);
 		// 0.5 s halves: the wave, a half of silence, then the wave again once a half is played.
 		for (int i = 0; i < 300 && count(buffer.WrittenBytes(), samples) < 2; i++)
 		{
