@@ -93,6 +93,17 @@ namespace ConciergeApp
             appContext.LoginEmail = settings.LoginEmail;
             appContext.LoginPassword = settings.LoginPassword;
 
+            // フォントの指定
+            // Windows7 にインストールされている"MS UI Gothic"だと、アンチエイリアスがうまく動作せず表示が乱れる。
+            // 回避策は、フォント設定を"Meiryo UI"にする。
+            // Windows8から標準インストールされている"Meiryo UI"にした場合、該当する問題は発生しない。
+            var fm = new FontFamily("Meiryo UI");
+            var winstyle = new Style(typeof(Window));
+            winstyle.Setters.Add(new Setter(Window.FontFamilyProperty, fm));
+            // Overriding the default Window style applies the font to every window created
+            // afterwards; it has to run before the first window is shown.
+            FrameworkElement.StyleProperty.OverrideMetadata(typeof(Window), new FrameworkPropertyMetadata(winstyle));
+
             stateMachine = new StateMachine(appContext);
             stateMachine.start();
 
@@ -117,17 +128,6 @@ namespace ConciergeApp
 
             // Hardware Override Info Logger
             Loggers.DirectXLog.Info();
-
-            // フォントの指定
-            // Windows7 にインストールされている"MS UI Gothic"だと、アンチエイリアスがうまく動作せず表示が乱れる。
-            // 回避策は、フォント設定を"Meiryo UI"にする。
-            // Windows8から標準インストールされている"Meiryo UI"にした場合、該当する問題は発生しない。
-            var fm = new FontFamily("Meiryo UI");
-            var winstyle = new Style(typeof(Window));
-            winstyle.Setters.Add(new Setter(Window.FontFamilyProperty, fm));
-            // Overriding the default Window style applies the font to every window created
-            // afterwards; it has to run before the first window is shown.
-            FrameworkElement.StyleProperty.OverrideMetadata(typeof(Window), new FrameworkPropertyMetadata(winstyle));
         }
 
         void onExit(object sender, ExitEventArgs e)

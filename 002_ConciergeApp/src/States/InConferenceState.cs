@@ -626,8 +626,10 @@ namespace ConciergeApp.States
             {
                 return;
             }
-            new DigitalCanvas().Show();
-            canvasToolbox = new DigitalCanvasToolbox(appContext);
+            DigitalCanvas canvas = new DigitalCanvas();
+            canvas.Show();
+            // Owned by the full-screen canvas, so the toolbox stays above it.
+            canvasToolbox = new DigitalCanvasToolbox(appContext) { Owner = canvas };
             canvasToolbox.Show();
         }
 
