@@ -5,8 +5,5 @@ namespace ConciergeApp {
 	public interface IConferenceAttributes {
 		/// <summary>自分が画面シェア中かどうか</summary>
 		bool IsScreenSharing { get; }
-
-		/// <summary>シェア中のウィンドウのID（画面全体のシェア・シェアなしのときは null）</summary>
-		string SharingScreenId { get; }
 	}
 }

@@ -60,13 +60,13 @@ namespace ConciergeApp.Tests
             {
                 events.Clear();
                 guest.sendMessage(me, DirectMessage.PROTOCOL,
-                    DirectMessage.createResponse(guestCid, "skill", new SkillInfo("A1"), "call", "").ToString());
-                guest.sendMessage(me, DirectMessage.PROTOCOL, DirectMessage.createResponse(guestCid, "skill", null, "cancel", "").ToString());
+                    DirectMessage.createResponse(guestCid, "skill", new SkillInfo("A1"), "call", "").getBody().ToString());
+                guest.sendMessage(me, DirectMessage.PROTOCOL, DirectMessage.createResponse(guestCid, "skill", null, "cancel", "").getBody().ToString());
                 guest.sendMessage(me, DirectMessage.PROTOCOL,
-                    DirectMessage.createOther(guestCid, "device_info").put("display_num", "2").put("main_camera", "Cam").put("sub_camera", "").ToString());
+                    DirectMessage.createOther(guestCid, "device_info").put("display_num", "2").put("main_camera", "Cam").put("sub_camera", "").getBody().ToString());
                 guest.sendMessage(me, DirectMessage.PROTOCOL, "{\"type\":\"start_holding\"}");
-                guest.sendMessage(me, "other", DirectMessage.createOther(guestCid, "end_holding").ToString());
-                guest.sendMessage(me, DirectMessage.PROTOCOL, DirectMessage.createJoinResponse(guestCid, new SkillInfo("A1"), "g2").ToString());
+                guest.sendMessage(me, "other", DirectMessage.createOther(guestCid, "end_holding").getBody().ToString());
+                guest.sendMessage(me, DirectMessage.PROTOCOL, DirectMessage.createJoinResponse(guestCid, new SkillInfo("A1"), "g2").getBody().ToString());
 
                 Assert.Equal(5, events.Count);
                 var call = Assert.IsType<SDKReceivedCallEvent>(events[0]);

@@ -52,7 +52,6 @@ namespace ConciergeApp.States
         #region IConferenceAttributes, IConferenceCameraAttributes
 
         public bool IsScreenSharing { get; protected set; }
-        public string SharingScreenId { get; protected set; }
 
         public string GuestMainCameraName { get { return appContext.Conference.GuestMainCameraName; } }
         public string GuestSubCameraName { get { return appContext.Conference.GuestSubCameraName; } }
@@ -240,7 +239,7 @@ namespace ConciergeApp.States
                     DigitalCanvas canvas = Application.Current.Windows.OfType<DigitalCanvas>().FirstOrDefault();
                     if (canvas != null)
                     {
-                        startShare(canvas.WindowHandle, null);
+                        startShare(canvas.WindowHandle);
                     }
                     break;
 
@@ -255,8 +254,7 @@ namespace ConciergeApp.States
                 // guest camera
                 case Event.EventType.UISwitchGuestCamera:
                     // The popup hands on the chosen list item.
-                    SwitchCameraListItemModel cameraItem = e.AdditionalInfo as SwitchCameraListItemModel;
-                    requestedGuestCameraTarget = cameraItem != null ? cameraItem.switchCameraTarget : SwitchCameraTarget.Main;
+                    requestedGuestCameraTarget = ((SwitchCameraListItemModel)e.AdditionalInfo).switchCameraTarget;
                     sendMessageToGuest(DirectMessage.createOther(appContext.ContactID, "switch_camera")
                         .put("camera", requestedGuestCameraTarget == SwitchCameraTarget.Sub ? "sub" : "main"));
                     break;
@@ -271,11 +269,11 @@ namespace ConciergeApp.States
                     // A window is named by its handle as a number; a whole screen has no id.
                     if (!shareEvent.isScreenShare && long.TryParse(shareEvent.screenId, out handle))
                     {
-                        startShare(new IntPtr(handle), shareEvent.screenId);
+                        startShare(new IntPtr(handle));
                     }
                     else
                     {
-                        startShare(IntPtr.Zero, null);
+                        startShare(IntPtr.Zero);
                     }
                     break;
                 case Event.EventType.UIEndScreenSharing:
@@ -293,7 +291,6 @@ namespace ConciergeApp.States
                     break;
                 case Event.EventType.SDKEndScreenSharing:
                     IsScreenSharing = false;
-                    SharingScreenId = null;
                     break;
 
                 // recording
@@ -456,7 +453,6 @@ namespace ConciergeApp.States
                 }
             }
             IsScreenSharing = false;
-            SharingScreenId = null;
 
             if (isActive)
             {
@@ -576,12 +572,11 @@ namespace ConciergeApp.States
 
         #region screen sharing
 
-        protected void startShare(IntPtr handle, string screenId)
+        protected void startShare(IntPtr handle)
         {
             try
             {
                 appContext.Conference.addShare(handle, this);
-                SharingScreenId = screenId;
             }
             catch (Exception ex)
             {
@@ -607,7 +602,6 @@ namespace ConciergeApp.States
             if (succeeded)
             {
                 IsScreenSharing = false;
-                SharingScreenId = null;
             }
         }
 

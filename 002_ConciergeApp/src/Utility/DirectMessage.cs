@@ -83,10 +83,5 @@ namespace ConciergeApp.Utility
         {
             return body;
         }
-
-        public override string ToString()
-        {
-            return body.ToString();
-        }
     }
 }

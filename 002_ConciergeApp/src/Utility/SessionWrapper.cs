@@ -18,14 +18,6 @@ namespace ConciergeApp.Utility
             innerSession = session;
         }
 
-        /// <summary>
-        /// The wrapped session, which ConferenceWrapper.getInstance takes.
-        /// </summary>
-        public Session InnerSession
-        {
-            get { return innerSession; }
-        }
-
         public void acceptContactRequest(string cid)
         {
             innerSession.acceptContactRequest(cid);
