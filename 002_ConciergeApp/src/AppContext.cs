@@ -283,7 +283,7 @@ namespace ConciergeApp
     /// Turns the session's, the conference's, the contacts' and the direct messages' callbacks
     /// into the events the states handle, and hands them on.
     /// </summary>
-    public class SDKEventListener : SessionListener, ConferenceListener, MessageHandler, ContactManagerListener
+    public class SDKEventListener : SessionListener, ConferenceListener, MessageHandler
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(SDKEventListener));
 
@@ -318,7 +318,7 @@ namespace ConciergeApp
 
         #endregion
 
-        #region ContactManagerListener
+        #region contact presence (handed on by AppContext)
 
         public void onContactPresenceChange(object sender, IContact contact)
         {

@@ -323,9 +323,8 @@ namespace ConciergeApp.States
                 case Event.EventType.SDKReceivedJoin:
                     // A colleague joins: the reply names this conference's skill and guest.
                     JSONObject joinMessage = e.AdditionalInfo as JSONObject;
-                    IContact guest = appContext.CurrentRequest.GetAttendeeGuestContact();
                     sendMessage(joinMessage.getString("from"), DirectMessage.createJoinResponse(appContext.ContactID,
-                        appContext.CurrentRequest.Skill, guest != null ? guest.getCid() : appContext.CurrentRequest.UserCid));
+                        appContext.CurrentRequest.Skill, guestCid()));
                     break;
 
                 case Event.EventType.SDKContactPresenceChanged:
@@ -639,10 +638,18 @@ namespace ConciergeApp.States
 
         #endregion
 
-        protected void sendMessageToGuest(DirectMessage message)
+        /// <summary>
+        /// The guest in this conference: the attending guest, else the request's user.
+        /// </summary>
+        protected string guestCid()
         {
             IContact guest = appContext.CurrentRequest.GetAttendeeGuestContact();
-            sendMessage(guest != null ? guest.getCid() : appContext.CurrentRequest.UserCid, message);
+            return guest != null ? guest.getCid() : appContext.CurrentRequest.UserCid;
+        }
+
+        protected void sendMessageToGuest(DirectMessage message)
+        {
+            sendMessage(guestCid(), message);
         }
 
         protected void sendMessage(string cid, DirectMessage message)
