@@ -243,6 +243,7 @@ namespace ConciergeApp
 			switch (Type)
 			{
 			case ProxyType.None:
+			case ProxyType.UseIeSetting:
 				IsValid = true;
 				break;
 
@@ -267,10 +268,6 @@ namespace ConciergeApp
 				}
 				break;
 
-			case ProxyType.UseIeSetting:
-				// IsValid is not recomputed here, so it keeps whatever value the previously
-				// selected type left.
-				break;
 			}
 		}
 

@@ -138,6 +138,30 @@ namespace ConciergeApp.Tests
         }
 
         [Fact]
+        public void ProxySettingWithTheSystemChoiceIsValid()
+        {
+            var settings = ConciergeApp.Properties.Settings.Default;
+            ProxyType saved = settings.ProxyType;
+            settings.ProxyType = ProxyType.UseIeSetting;
+            try
+            {
+                Assert.True(new ProxySetting().IsValid);
+            }
+            finally
+            {
+                settings.ProxyType = saved;
+            }
+
+            var proxy = new ProxySetting();
+            proxy.Type = ProxyType.Manual;
+            proxy.Host = "bad host!";
+            proxy.PortString = "3128";
+            Assert.False(proxy.IsValid);
+            proxy.Type = ProxyType.UseIeSetting;
+            Assert.True(proxy.IsValid);
+        }
+
+        [Fact]
         public void ContactManagerListsCloudContactsAndPresenceBySkill()
         {
             string me = newCid("staff");
