@@ -263,6 +263,7 @@ namespace ConciergeApp.States
                     break;
 
                 case Event.EventType.AppConnectingTimeout:
+                    cancelInvite();
                     nextState = new StandbyState(this);
                     eventErrorMessage = Properties.Resources.ErrorConferenceTimeout;
                     if (log.IsInfoEnabled)
@@ -294,18 +295,7 @@ namespace ConciergeApp.States
                             {
                                 log.InfoFormat("connecting guest contactId={0} changed to OFFLINE", presenceEvent.cid);
                             }
-                            // Cancel invite
-                            try
-                            {
-                                appContext.Conference.cancelInvite();
-                            }
-                            catch(Exception ex)
-                            {
-                                if (log.IsInfoEnabled)
-                                {
-                                    log.InfoFormat("Invite cancel failed. {0}", ex.Message);
-                                }
-                            }
+                            cancelInvite();
                             eventErrorMessage = Properties.Resources.ErrorCommonConnectionFailed;
                             nextState = new StandbyState(this);
                         }
@@ -328,5 +318,20 @@ namespace ConciergeApp.States
             return nextState;
         }
 
+        // Cancel invite; when no invitation is out (waiting for the guest's ring), the failure is only logged.
+        private void cancelInvite()
+        {
+            try
+            {
+                appContext.Conference.cancelInvite();
+            }
+            catch(Exception ex)
+            {
+                if (log.IsInfoEnabled)
+                {
+                    log.InfoFormat("Invite cancel failed. {0}", ex.Message);
+                }
+            }
+        }
     }
 }
