@@ -313,9 +313,9 @@ namespace ConciergeApp
             holdingWindow.Show(HoldingScreenBase);
 
             JoinInvitationButtonWindow joinInvitationButtonWindow = new JoinInvitationButtonWindow(AppContext);
-            // The invitation button starts disabled and is enabled only when the conference
-            // becomes Active.
-            joinInvitationButtonWindow.JoinInvitationListOpenButton.IsEnabled = false;
+            // The invitation button is enabled only while the conference is Active, which it may
+            // already be when this window loads.
+            joinInvitationButtonWindow.JoinInvitationListOpenButton.IsEnabled = (ConferenceState == ConferenceStates.Active);
 
             // ウィンドウを画面に表示する
             joinInvitationButtonWindow.Show(holdingWindow.JoinInvitationListBase);
