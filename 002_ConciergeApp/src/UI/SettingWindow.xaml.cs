@@ -31,7 +31,6 @@ namespace ConciergeApp.UI
 			selectDevice(RingingSpeakerComboBox, CDevice.getSpeakerList(), device => device.Name == Settings.SpeakerDeviceForRinging);
 			selectDevice(CameraComboBox, CDevice.getCameraList(), device => device.Path == Settings.CameraDevice);
 
-			CameraMuteCheckBox.IsChecked = Settings.CameraMute;
 			MicMuteCheckBox.IsChecked = Settings.MicMute;
 			MicVolumeSlider.Value = Settings.MicVolume;
 			SpeakerMuteCheckBox.IsChecked = Settings.SpeakerMuteForTalking;
@@ -89,7 +88,6 @@ namespace ConciergeApp.UI
 			Settings.MicDevice = selectedDevice(MicComboBox, device => device.Path, Settings.MicDevice);
 			Settings.SpeakerDeviceForTalking = selectedDevice(SpeakerComboBox, device => device.Path, Settings.SpeakerDeviceForTalking);
 			Settings.SpeakerDeviceForRinging = selectedDevice(RingingSpeakerComboBox, device => device.Name, Settings.SpeakerDeviceForRinging);
-			Settings.CameraMute = CameraMuteCheckBox.IsChecked == true;
 			Settings.MicMute = MicMuteCheckBox.IsChecked == true;
 			Settings.MicVolume = (int)MicVolumeSlider.Value;
 			Settings.SpeakerMuteForTalking = SpeakerMuteCheckBox.IsChecked == true;
