@@ -379,7 +379,7 @@ namespace vc_cli
         }
         #region IDisposable_pattern
         /// <summary>
-        /// Disposes the recorder first, then the native callbacks.
+        /// Disposes the recorder first, then the listener links, then the native callbacks.
         /// </summary>
         private void ReleaseManagedResources()
         {
@@ -391,6 +391,11 @@ namespace vc_cli
                 recorder.Dispose();
                 m_recorder = null;
             }
+            foreach (ConferenceListenerLink link in m_conferenceListenerLinkMap.Values)
+            {
+                link.Dispose();
+            }
+            m_conferenceListenerLinkMap.Clear();
             ReleaseUnmanagedResources();
         }
         /// <summary>
