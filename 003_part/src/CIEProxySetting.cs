@@ -65,7 +65,11 @@ public partial class CIEProxySetting
 		{
 			log.FatalFormat("Exception occurred in IWebProxy: {0}", ex.Message);
 		}
-		string version = (string)Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Internet Explorer").GetValue("Version");
+		string version;
+		using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Internet Explorer"))
+		{
+			version = (string)key.GetValue("Version");
+		}
 		if (log.IsInfoEnabled)
 		{
 			log.InfoFormat("IE version={0}", version);
