@@ -329,6 +329,10 @@ namespace ConciergeApp
             Settings.PropertyChanged -= onSettingsPropertyChanged;
 
             conferenceTimerStop();
+            if (bandwidthTimer != null)
+            {
+                bandwidthTimer.Stop();
+            }
             // Only Normal and Maximized are saved, so a minimized close keeps the previous stored
             // state. The rect is saved only in Normal, so maximizing does not overwrite the
             // restore bounds.

@@ -25,7 +25,7 @@ namespace ConciergeApp {
 			if(requestType == "appoint") {
 				// Only the "appoint" type checks that the guest is in the contact list, and a
 				// missing relation throws; "skill" instead requires a non-null Skill.
-				var c = appContext.ContactManager.ContactList.Where(x => (x.getCid() == UserCid));
+				var c = appContext.ContactManager.ContactList.FirstOrDefault(x => (x.getCid() == UserCid));
 				if(c == null) {
 					if(log.IsWarnEnabled) {
 						log.WarnFormat("not contact-relation app requested to this app, contactId={0}", UserCid);

@@ -34,8 +34,8 @@ namespace ConciergeApp
 				Arguments = "/t \"" + m_filePath + "\""
 			};
 
-			// The process is started without waiting or disposing; dxdiag writes its report to the
-			// file on its own afterwards.
+			// The process is started without waiting; dxdiag writes its report to the file on its
+			// own afterwards, and disposing releases only this side's handles.
 			Process proc = new Process();
 			proc.StartInfo = startInfo;
 
@@ -47,6 +47,7 @@ namespace ConciergeApp
 			catch(Exception)
 			{
 			}
+			proc.Dispose();
 		}
 	}
 }

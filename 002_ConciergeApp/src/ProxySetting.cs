@@ -257,8 +257,8 @@ namespace ConciergeApp
 					int val = -1;
 					if (int.TryParse(this.PortString, out val))
 					{
-						// The bounds are inclusive, so both 0 and 65535 pass.
-						if ((0 <= val) && (val <= 65535))
+						// The bounds are inclusive, so 1 and 65535 pass and 0 does not.
+						if ((1 <= val) && (val <= 65535))
 						{
 							portIsValid = true;
 						}

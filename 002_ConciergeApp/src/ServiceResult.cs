@@ -48,8 +48,8 @@ namespace ConciergeApp {
 		public SkillInfo Skill { get; protected set; }
 
 		/// <summary>
-		/// Fields are not quoted, so a comma in a name or skill shifts the columns when the file is
-		/// read back.
+		/// Fields are not quoted; on reading, the fields between the times and the last one make
+		/// the name, so a comma in a name is kept.
 		/// </summary>
 		public override string ToString() {
 			return string.Format("{0},{1},{2},{3}",
@@ -88,22 +88,23 @@ namespace ConciergeApp {
 
 			var history = new System.Collections.Generic.List<ServiceResult>();
 			try {
-				System.IO.StreamReader sr = new System.IO.StreamReader(HISTORY_FILE, System.Text.Encoding.GetEncoding("shift_jis"));
-				while(!sr.EndOfStream){
-					string row = sr.ReadLine();
-					// Rows with fewer than four fields throw on indexing and are logged and
-					// skipped. Extra fields beyond the fourth are ignored.
-					var splitted = row.Split(',');
+				using(System.IO.StreamReader sr = new System.IO.StreamReader(HISTORY_FILE, System.Text.Encoding.GetEncoding("shift_jis"))) {
+					while(!sr.EndOfStream){
+						string row = sr.ReadLine();
+						// Rows with fewer than three fields throw and are logged and skipped. The
+						// last field is the skill; those between the times and it are the name.
+						var splitted = row.Split(',');
 
-					try {
-						history.Add(new ServiceResult(splitted[0], splitted[1], splitted[2], splitted[3]));
-					}catch(System.Exception ex) {
-						if(log.IsWarnEnabled) {
-							log.WarnFormat("Service history {0} parse error. {1}", splitted[2], ex.Message);
+						try {
+							history.Add(new ServiceResult(splitted[0], splitted[1], string.Join(",", splitted, 2, splitted.Length - 3), splitted[splitted.Length - 1]));
+						}catch(System.Exception ex) {
+							if(log.IsWarnEnabled) {
+								log.WarnFormat("Service history {0} parse error. {1}", row, ex.Message);
+							}
 						}
 					}
+					sr.Close();
 				}
-				sr.Close();
 			}catch(System.Exception ex) {
 				if(log.IsWarnEnabled) {
 					log.WarnFormat("Service history load error. {0}", ex.Message);

@@ -53,15 +53,18 @@ namespace ConciergeApp
 			try
 			{
 				string command = "systeminfo.exe";
-				Process proc = new Process();
-				proc.StartInfo.FileName = command;
-				proc.StartInfo.CreateNoWindow = true;
-				proc.StartInfo.UseShellExecute = false;
-				proc.StartInfo.RedirectStandardOutput = true;
-				// Output is read to the end before logging; if systeminfo cannot start, nothing is
-				// logged at all.
-				proc.Start();
-				logText = proc.StandardOutput.ReadToEnd();
+				using (Process proc = new Process())
+				{
+					proc.StartInfo.FileName = command;
+					proc.StartInfo.CreateNoWindow = true;
+					proc.StartInfo.UseShellExecute = false;
+					proc.StartInfo.RedirectStandardOutput = true;
+					// Output is read to the end before logging; if systeminfo cannot start, nothing
+					// is logged at all.
+					proc.Start();
+					logText = proc.StandardOutput.ReadToEnd();
+					proc.WaitForExit();
+				}
 			}
 			catch(Exception)
 			{
@@ -148,7 +151,7 @@ namespace ConciergeApp
 				StringBuilder pwszBuffer = new StringBuilder(255);
 
 				// These values pick the user default locale and its language name.
-				int LOCALE_USER_DEFAULT = 0x800;
+				int LOCALE_USER_DEFAULT = 0x400;
 				int LOCALE_SLANGUAGE = 0x00000002;
 
 				GetLocaleInfo(

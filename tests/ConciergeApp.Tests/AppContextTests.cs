@@ -206,6 +206,12 @@ namespace ConciergeApp.Tests
                 Assert.Equal(Session.PresenceStateType.PRESENCE_OFFLINE, manager.PresenceBySkill["D"]);
                 Assert.True(manager.IsSameGroup(cids["c1"]));
                 Assert.False(manager.IsSameGroup(cids["x1"]));
+
+                // A refresh still queued when the view turns to History leaves the view as it is.
+                manager.updateViewContactListType(ContactManager.ViewContactListType.History);
+                typeof(ContactManager).GetMethod("refreshViewContactList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(manager, new object[] { new System.Collections.ObjectModel.ObservableCollection<IContact>(manager.ContactList) });
+                Assert.Empty(manager.ViewContactList);
             }
         }
     

@@ -156,6 +156,8 @@ namespace ConciergeApp.Tests
             Assert.Null(request("Z9", "appoint").Skill);
             Assert.Equal("", request("", "appoint").Skill.Name);
             Assert.Equal(ServiceRequest.DUMMY_SKILL, request(ServiceRequest.DUMMY_SKILL, "appoint").Skill.Name);
+            // An appointment from a guest outside the contact list is refused.
+            Assert.ThrowsAny<Exception>(() => new DirectMessageRequest("calls-stranger", "", f.context, DateTime.Now, "appoint"));
         }
 
         [Fact]
@@ -217,6 +219,9 @@ namespace ConciergeApp.Tests
                 new ServiceResult(start.AddHours(1), start.AddHours(2), request(ServiceRequest.DUMMY_SKILL, "appoint")),
             };
             ServiceResult.Save(history);
+            // A short or blank row is skipped, and the rows after it are still read.
+            string saved = File.ReadAllText(ServiceResult.HISTORY_FILE);
+            File.WriteAllText(ServiceResult.HISTORY_FILE, saved.Replace(Environment.NewLine, Environment.NewLine + "short" + Environment.NewLine + Environment.NewLine));
             File.AppendAllText(ServiceResult.HISTORY_FILE, Environment.NewLine + "not a date,x,y,z");
 
             var loaded = ServiceResult.Load();

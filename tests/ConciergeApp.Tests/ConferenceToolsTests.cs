@@ -58,5 +58,20 @@ namespace ConciergeApp.Tests
             // Stopping a key that was never started does nothing.
             TimerManager.stopTimerWithKey(TimerType.JoinInvitation, "never-started");
         }
+
+        [Fact]
+        public void StartingATimerAgainStopsTheOneItReplaces()
+        {
+            DispatcherTimer plain = null, keyed = null;
+            TimerManager.startTimer(TimerType.JoinInvitation, 20, (s, e) => plain = (DispatcherTimer)s);
+            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-a", 20, (s, e) => keyed = (DispatcherTimer)s);
+            runDispatcherUntil(() => plain != null && keyed != null);
+
+            TimerManager.startTimer(TimerType.JoinInvitation, 20, (s, e) => { });
+            TimerManager.startTimerWithKey(TimerType.JoinInvitation, "cid-a", 20, (s, e) => { });
+            Assert.False(plain.IsEnabled);
+            Assert.False(keyed.IsEnabled);
+            TimerManager.stopTimer(TimerType.JoinInvitation);
+        }
     }
 }

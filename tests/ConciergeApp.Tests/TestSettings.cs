@@ -16,7 +16,7 @@ namespace ConciergeApp.Tests
 {
     /// <summary>
     /// The app's settings are saved by the code under test; each run keeps them in a folder of its
-    /// own, so no run reads what an earlier one left.
+    /// own, so no run reads what an earlier one left. Logging is on at every level, as in the app.
     /// </summary>
     internal static class TestSettings
     {
@@ -24,6 +24,7 @@ namespace ConciergeApp.Tests
         internal static void isolate()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "concierge-tests-" + Guid.NewGuid().ToString("N")));
+            log4net.Config.BasicConfigurator.Configure(new log4net.Appender.MemoryAppender());
         }
     }
 }

@@ -199,7 +199,7 @@ namespace ConciergeApp.States
                             log.ErrorFormat("Exception on Session.getCid(): {0}({1})", e.GetType(), e.Message);
                         // The session error is raised but processing goes on, so a report is still
                         // sent with a null ContactID.
-                        appContext.triggerEvent(Event.EventType.SDKSessionError);
+                        appContext.triggerEvent(Event.EventType.SDKSessionError, e);
                     }
                     if (log.IsInfoEnabled) log.InfoFormat("Get cid from SDK session. {0}", appContext.ContactID);
 
@@ -218,7 +218,7 @@ namespace ConciergeApp.States
                     catch (Exception ex)
                     {
                         if (log.IsErrorEnabled) log.ErrorFormat("Exception on Construct ContactManager: {0}({1})", ex.GetType(), ex.Message);
-                        appContext.triggerEvent(Event.EventType.SDKSessionError);
+                        appContext.triggerEvent(Event.EventType.SDKSessionError, ex);
                         break;
                     }
                     // ContactManager初期化後にイベントリスナー登録を行う

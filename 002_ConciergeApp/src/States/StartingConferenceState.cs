@@ -235,6 +235,8 @@ namespace ConciergeApp.States
                             {
                                 log.InfoFormat("Exception on handling Conference.join(): {0}({1})", ex.GetType(), ex.Message);
                             }
+                            eventErrorMessage = ConciergeApp.Properties.Resources.ErrorConferenceConnectionFailed;
+                            nextState = new StandbyState(this);
                         }
                     }
 

@@ -219,9 +219,9 @@ namespace ConciergeApp.Utility
                 // A second timestamp, taken at save time, follows the start timestamp, so every
                 // name carries both times.
                 string fileNameWithDatetime = string.Format("{0}_{1}", fileName, DateTime.Now.ToString("yyyyMMddHHmm"));
-                // Overwrites the field, so a second save in the same instance would append
-                // timestamps again.
-                fileName = string.Format("{0}{1}", fileNameWithDatetime, ext);
+                // Kept apart from the field, so a second save in the same instance starts from the
+                // same base name.
+                string savedFileName = string.Format("{0}{1}", fileNameWithDatetime, ext);
 
                 //ConfigsからOUTPUT_DIR取得できなかったら、初期値を設定
                 string saveFolderPath;
@@ -235,7 +235,7 @@ namespace ConciergeApp.Utility
                 }
 
                 // The temp file is moved, not copied, so a later call finds it gone and throws.
-                saver.saveFile(saveFolderPath, fileName, Path.Combine(USER_APP_DIR_FULLPATH, tmpFileName));
+                saver.saveFile(saveFolderPath, savedFileName, Path.Combine(USER_APP_DIR_FULLPATH, tmpFileName));
 
                 if (log.IsInfoEnabled)
                 {

@@ -260,7 +260,8 @@ namespace ConciergeApp.Utility
                     {
                         log.WarnFormat("Illegal viewContactListType is assigned = {0}", this.viewContactListType);
                     }
-                    break;
+                    // As in changeViewContactList, History leaves the view as it is.
+                    return;
             }
 
             // Cleared and refilled in place rather than replaced, so bindings to this same

@@ -44,7 +44,7 @@ namespace ConciergeApp.Utility
             }
 
             // The new timer is running before any older timer under the same type and key is
-            // dropped.
+            // stopped and dropped.
             DispatcherTimer timer = start(type, intervalMs, handler);
             Dictionary<String, DispatcherTimer> createdTimers = null;
 
@@ -62,7 +62,8 @@ namespace ConciergeApp.Utility
 
             if (createdTimers.ContainsKey(key))
             {
-                // The replaced timer is removed without Stop, so it keeps ticking.
+                // The replaced timer is stopped before it is removed.
+                createdTimers[key].Stop();
                 createdTimers.Remove(key);
             }
 
@@ -87,10 +88,11 @@ namespace ConciergeApp.Utility
 
             DispatcherTimer timer = start(type, intervalMs, handler);
 
-            // As with keyed timers, an older timer of this type is replaced without being stopped.
+            // As with keyed timers, an older timer of this type is stopped and replaced.
             if (timers.ContainsKey(type))
             {
                 // タイマー種別の要素を削除する
+                timers[type].Stop();
                 timers.Remove(type);
             }
 

@@ -47,8 +47,14 @@ namespace ConciergeApp.UI.DigitalCanvas
 			this.Visibility = Visibility.Visible;
 			inkCanvas.EditingMode = InkCanvasEditingMode.Ink;
 			Uri uri = new Uri("pack://application:,,,/ConciergeApp;component/Resources/Image/icon_incall_cursor_pen.cur");
-			// Each call creates a new Cursor from the embedded resource stream.
-			inkCanvas.Cursor = new Cursor(App.GetResourceStream(uri).Stream);
+			// Each call creates a new Cursor from the embedded resource stream; the stream and the
+			// cursor it replaces are disposed.
+			Cursor replaced = inkCanvas.Cursor;
+			using (System.IO.Stream stream = App.GetResourceStream(uri).Stream)
+			{
+				inkCanvas.Cursor = new Cursor(stream);
+			}
+			if (replaced != null) replaced.Dispose();
 		}
 
 		/// <summary>
@@ -59,7 +65,12 @@ namespace ConciergeApp.UI.DigitalCanvas
 			this.Visibility = Visibility.Visible;
 			inkCanvas.EditingMode = InkCanvasEditingMode.EraseByStroke;
 			Uri uri = new Uri("pack://application:,,,/ConciergeApp;component/Resources/Image/icon_incall_cursor_eraser.cur");
-			inkCanvas.Cursor = new Cursor(App.GetResourceStream(uri).Stream);
+			Cursor replaced = inkCanvas.Cursor;
+			using (System.IO.Stream stream = App.GetResourceStream(uri).Stream)
+			{
+				inkCanvas.Cursor = new Cursor(stream);
+			}
+			if (replaced != null) replaced.Dispose();
 		}
 
 		private void onWindowLoaded(object sender, RoutedEventArgs e)
