@@ -47,14 +47,7 @@ namespace ConciergeApp.UI.DigitalCanvas
 			this.Visibility = Visibility.Visible;
 			inkCanvas.EditingMode = InkCanvasEditingMode.Ink;
 			Uri uri = new Uri("pack://application:,,,/ConciergeApp;component/Resources/Image/icon_incall_cursor_pen.cur");
-			// Each call creates a new Cursor from the embedded resource stream; the stream and the
-			// cursor it replaces are disposed.
-			Cursor replaced = inkCanvas.Cursor;
-			using (System.IO.Stream stream = App.GetResourceStream(uri).Stream)
-			{
-				inkCanvas.Cursor = new Cursor(stream);
-			}
-			if (replaced != null) replaced.Dispose();
+			changeCursor(uri);
 		}
 
 		/// <summary>
@@ -65,6 +58,15 @@ namespace ConciergeApp.UI.DigitalCanvas
 			this.Visibility = Visibility.Visible;
 			inkCanvas.EditingMode = InkCanvasEditingMode.EraseByStroke;
 			Uri uri = new Uri("pack://application:,,,/ConciergeApp;component/Resources/Image/icon_incall_cursor_eraser.cur");
+			changeCursor(uri);
+		}
+
+		/// <summary>
+		/// Each call creates a new Cursor from the embedded resource stream; the stream and the
+		/// cursor it replaces are disposed.
+		/// </summary>
+		private void changeCursor(Uri uri)
+		{
 			Cursor replaced = inkCanvas.Cursor;
 			using (System.IO.Stream stream = App.GetResourceStream(uri).Stream)
 			{
