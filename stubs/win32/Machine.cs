@@ -1,4 +1,4 @@
-// Stand-in for the Windows machine behind 003's native calls: the audio endpoints, cameras and
+// Stand-in for the Windows machine behind DeviceHelpers' native calls: the audio endpoints, cameras and
 // stored credentials that the OS would report, set by a test or try, and what the stand-in's
 // sound output was given. Nothing here reaches real hardware.
 using System;

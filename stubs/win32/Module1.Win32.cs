@@ -1,6 +1,6 @@
-// Stand-in for the Windows OS and device APIs that 003's native half calls: COM set-up, Win32
+// Stand-in for the Windows OS and device APIs that DeviceHelpers' native half calls: COM set-up, Win32
 // windows, audio endpoint enumeration, DirectSound output, DirectShow capture and video window,
-// the credential store and mmio file reading. Compiled into 003 as the rest of its Module1.
+// the credential store and mmio file reading. Compiled into DeviceHelpers as the rest of its Module1.
 // Devices and credentials come from win32.Machine; the sound output takes what is written to its
 // buffer and plays it nowhere, moving its play cursor at the format's byte rate.
 using System;

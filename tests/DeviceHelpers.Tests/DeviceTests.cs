@@ -37,7 +37,7 @@ public class DeviceListTests
 
 public class AudioPlayerTests : IDisposable
 {
-	private readonly string dir = Path.Combine(Path.GetTempPath(), "part-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string dir = Path.Combine(Path.GetTempPath(), "DeviceHelpers-tests-" + Guid.NewGuid().ToString("N"));
 
 	public AudioPlayerTests()
 	{
