@@ -3,8 +3,6 @@ using log4net;
 using System.Diagnostics;
 using System.Threading;
 
-using Debug = System.Diagnostics.Debug;
-
 namespace AppUpdater
 {
 	public interface IUpdater
@@ -48,10 +46,9 @@ namespace AppUpdater
 			this.proxyUsername = proxyUsername;
 
 			// Setup Automatic Updater object
-			wyDay.Controls.AutomaticUpdaterBackend auBackend = new wyDay.Controls.AutomaticUpdaterBackend();
+			auBackend = new wyDay.Controls.AutomaticUpdaterBackend();
 			auBackend.GUID = guid;
 			auBackend.UpdateType = wyDay.Controls.UpdateType.Automatic;
-			Updater.auBackend = auBackend;
 
 			// Register Event Handlers
 			auBackend.ReadyToBeInstalled += new EventHandler(auBackend_ReadyToBeInstalled);
@@ -117,13 +114,13 @@ namespace AppUpdater
 			log.InfoFormat("update called. url:{0}", updaterUri);
 
 			var cmdLine = "";
-			if (isProxyEnabled == true)
+			if (isProxyEnabled)
 			{
 				// Yields for example -proxy="proxy.local:8080"; credentials are added only when
 				// the proxy is enabled too.
 				cmdLine += string.Format("-proxy=\"{0}:{1}\"", proxyHost, proxyPort);
 
-				if (isProxyAuthEnabled == true)
+				if (isProxyAuthEnabled)
 				{
 					cmdLine += string.Format(" -proxyu=\"{0}\" -proxyp=\"{1}\"", proxyUsername, proxyPassword);
 				}
