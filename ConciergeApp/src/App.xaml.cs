@@ -26,7 +26,7 @@ namespace ConciergeApp
         private static readonly ILog log;
 
         private IAppContext appContext;
-        private CQuaraVia quaraVia = new CQuaraVia();
+        private CComInitializer comInitializer = new CComInitializer();
         private Settings settings = Settings.Default;
         private StateMachine stateMachine;
 

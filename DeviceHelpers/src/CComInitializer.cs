@@ -2,11 +2,11 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-public class CQuaraVia : IDisposable
+public class CComInitializer : IDisposable
 {
  protected int m_hr;
 
- public unsafe CQuaraVia()
+ public unsafe CComInitializer()
 	{
 		// The result is kept so CoUninitialize runs only after a successful initialize, which
 		// includes S_FALSE. Every successful call needs a matching uninitialize.
