@@ -9,7 +9,7 @@ public partial class CDevice
 	/// id as the path. Never throws and never returns null: a failure is logged and the list
 	/// holds the devices read before it.
 	/// </summary>
-	internal unsafe static CList getSoundDeviceList(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001 dataFlow)
+	internal unsafe static CList getSoundDeviceList(EDataFlow dataFlow)
 	{
 		CList list = new CList();
 		IMMDeviceCollection* collection = null;

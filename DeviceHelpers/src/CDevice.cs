@@ -57,12 +57,12 @@ public partial class CDevice
 	public static CList getSpeakerList()
 	{
 		// eRender selects output endpoints, and eCapture selects input endpoints.
-		return getSoundDeviceList(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001.eRender);
+		return getSoundDeviceList(EDataFlow.eRender);
 	}
 
 	public static CList getMicList()
 	{
-		return getSoundDeviceList(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001.eCapture);
+		return getSoundDeviceList(EDataFlow.eCapture);
 	}
 
 	public string Name

@@ -12,7 +12,7 @@ using System.Threading;
 using Microsoft.Win32.SafeHandles;
 using win32;
 
-public enum __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001
+public enum EDataFlow
 {
 	eRender = 0,
 	eCapture = 1
@@ -194,9 +194,9 @@ internal static unsafe partial class Module1
 
 	// ---- audio endpoints (IMMDeviceEnumerator, IMMDeviceCollection, IMMDevice) ----
 
-	internal static int EnumAudioEndpoints(__MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001 dataFlow, uint stateMask, IMMDeviceCollection** devices)
+	internal static int EnumAudioEndpoints(EDataFlow dataFlow, uint stateMask, IMMDeviceCollection** devices)
 	{
-		List<AudioEndpoint> list = dataFlow == __MIDL___MIDL_itf_mmdeviceapi_0000_0000_0001.eRender ? Machine.Speakers : Machine.Microphones;
+		List<AudioEndpoint> list = dataFlow == EDataFlow.eRender ? Machine.Speakers : Machine.Microphones;
 		*devices = (IMMDeviceCollection*)wrap(new List<AudioEndpoint>(list));
 		return S_OK;
 	}
