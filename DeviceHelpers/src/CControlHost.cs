@@ -22,10 +22,10 @@ public partial class CControlHost : HwndHost
 	/// </summary>
 	public static CControlHost create(Decorator parent)
 	{
-		CControlHost cControlHost = new CControlHost();
-		cControlHost.parent = parent;
-		parent.Child = cControlHost;
-		return cControlHost;
+		CControlHost host = new CControlHost();
+		host.parent = parent;
+		parent.Child = host;
+		return host;
 	}
 
 	/// <summary>
@@ -34,8 +34,7 @@ public partial class CControlHost : HwndHost
 	/// </summary>
 	protected unsafe override void DestroyWindowCore(HandleRef hwnd)
 	{
-		IntPtr intPtr = hwnd.Handle;
-		if (Module1.DestroyWindow((HWND__*)((void*)intPtr)) == 0)
+		if (Module1.DestroyWindow((HWND__*)(void*)hwnd.Handle) == 0)
 		{
 			int lastError = Module1.GetLastError();
 			if (log.IsFatalEnabled)

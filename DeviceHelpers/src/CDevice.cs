@@ -25,20 +25,19 @@ public partial class CDevice
 			{
 				names = new List<string>();
 			}
-			string text = name;
-			int num = 1;
+			string uniqueName = name;
+			int suffix = 1;
 			if (names.Contains(name))
 			{
 				do
 				{
-					text = string.Format("{0}({1})", name, num);
-					num++;
+					uniqueName = string.Format("{0}({1})", name, suffix);
+					suffix++;
 				}
-				while (names.Contains(text));
+				while (names.Contains(uniqueName));
 			}
-			CDevice item = new CDevice(text, path);
-			Add(item);
-			names.Add(text);
+			Add(new CDevice(uniqueName, path));
+			names.Add(uniqueName);
 		}
  }
 
