@@ -38,7 +38,7 @@ public partial class CAudioPlayer
 		}
 		catch (Exception)
 		{
-			Module1.delete((void*)waveFile);
+			Module1.delete(waveFile);
 			throw;
 		}
 		finally

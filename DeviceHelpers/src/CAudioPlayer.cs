@@ -81,13 +81,13 @@ public partial class CAudioPlayer : IDisposable
 		if (waveFile != null)
 		{
 			Module1.destructWaveFile(waveFile);
-			Module1.delete((void*)waveFile);
+			Module1.delete(waveFile);
 			m_pWaveFile = null;
 		}
 		byte* dataBuff = m_DataBuff;
 		if (dataBuff != null)
 		{
-			Module1.deleteArray((void*)dataBuff);
+			Module1.deleteArray(dataBuff);
 			m_DataBuff = null;
 		}
 	}

@@ -24,6 +24,6 @@ public partial class CControlHost
 		{
 			log.FatalFormat("CreateWindowEx() failed. error=0x{0:x}", Module1.GetLastError());
 		}
-		return new HandleRef(this, (IntPtr)(void*)hwnd);
+		return new HandleRef(this, (IntPtr)hwnd);
 	}
 }

@@ -40,10 +40,9 @@ public partial class CIEProxySetting
 
 	public CIEProxySetting()
 	{
-		string empty = "";
-		_password = empty;
-		_userName = empty;
-		_host = empty;
+		_password = "";
+		_userName = "";
+		_host = "";
 		_port = 0;
 	}
 
