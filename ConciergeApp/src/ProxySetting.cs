@@ -71,7 +71,7 @@ namespace ConciergeApp
 					// An empty host from the system settings also means a direct connection.
 					if (0 < ieProxy.host.Length)
 					{
-						if (ieProxy.usnerName.Length == 0)
+						if (ieProxy.userName.Length == 0)
 						{
 							// Windows認証のみ
 							proxySetting = new vc_cli.HttpProxySetting(ieProxy.host, ieProxy.port, true);
@@ -80,7 +80,7 @@ namespace ConciergeApp
 						{
 							// ユーザ認証
 							proxySetting = new vc_cli.HttpProxySetting(ieProxy.host, ieProxy.port, true,
-								ieProxy.usnerName, ieProxy.password, true);
+								ieProxy.userName, ieProxy.password, true);
 						}
 					}
 				}

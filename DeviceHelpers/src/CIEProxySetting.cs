@@ -96,7 +96,7 @@ public partial class CIEProxySetting
 		}
 	}
 
-	public string usnerName
+	public string userName
 	{
 		get
 		{

@@ -170,7 +170,7 @@ public class ProxyAccountTests
 
 		Proxy proxy = new Proxy("proxy.local", 8080, true);
 
-		Assert.Equal("user", proxy.usnerName);
+		Assert.Equal("user", proxy.userName);
 		Assert.Equal("pässword", proxy.password);
 	}
 
@@ -180,12 +180,12 @@ public class ProxyAccountTests
 		Machine.Credentials.Add(new Credential("Microsoft_WinInet_other:8080", "someone", "else"));
 
 		Proxy proxy = new Proxy("proxy.local", 8080, true);
-		Assert.Equal("", proxy.usnerName);
+		Assert.Equal("", proxy.userName);
 		Assert.Equal("", proxy.password);
 
 		Machine.Credentials.Clear();
 		proxy = new Proxy("proxy.local", 8080, true);
-		Assert.Equal("", proxy.usnerName);
+		Assert.Equal("", proxy.userName);
 		Assert.Equal("", proxy.password);
 	}
 }
