@@ -8,30 +8,30 @@ using util_cli;
 /// <summary>
 /// The gcroot holders: one GCHandle kept as a 32-bit int at +0.
 /// </summary>
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct az { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ba { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct bb { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct br { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ce { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ci { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct cn { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct co { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct cp { [FieldOffset(0)] internal int handle; }
-[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct cq { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ConferenceListenerRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct AttendeeListCallbackRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ShareStatusCallbackRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ContactChangedListenerRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct LogUploadCallbackRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct RecorderRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct SessionListenerRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct ContactRequestCallbackRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct UserNameCallbackRoot { [FieldOffset(0)] internal int handle; }
+[StructLayout(LayoutKind.Explicit, Size = 4)] internal struct MessageHandlerRoot { [FieldOffset(0)] internal int handle; }
 
 /// <summary>
 /// The native glue objects: the native base at +0 and the managed root at +4.
 /// </summary>
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCConferenceListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal az root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct ConferenceGetAttendeeListCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ba root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct ConferenceShareStatusCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal bb root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCContactChangedListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal br root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct LogUploadClientCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ce root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionUploadLogFileCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ce root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCSessionListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal cn root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionContactRequestCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal co root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionGetUserNameCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal cp root; }
-[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct LocalMessageHandler { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal cq root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCConferenceListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ConferenceListenerRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct ConferenceGetAttendeeListCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal AttendeeListCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct ConferenceShareStatusCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ShareStatusCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCContactChangedListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ContactChangedListenerRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct LogUploadClientCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal LogUploadCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionUploadLogFileCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal LogUploadCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct VCSessionListener { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal SessionListenerRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionContactRequestCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ContactRequestCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct SessionGetUserNameCallback { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal UserNameCallbackRoot root; }
+[StructLayout(LayoutKind.Explicit, Size = 8)] internal struct LocalMessageHandler { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal MessageHandlerRoot root; }
 /// <summary>
 /// A native window; only its address crosses.
 /// </summary>
@@ -39,7 +39,7 @@ using util_cli;
 
 namespace vc_cli
 {
-    [StructLayout(LayoutKind.Explicit, Size = 8)] public struct RecordListenerImpl { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal ci root; }
+    [StructLayout(LayoutKind.Explicit, Size = 8)] public struct RecordListenerImpl { [FieldOffset(0)] internal int vfptr; [FieldOffset(4)] internal RecorderRoot root; }
 
     internal partial class Module1
     {
@@ -76,17 +76,17 @@ namespace vc_cli
         internal unsafe static void anb(vc.VCException* self) { }
 
         [SecuritySafeCritical()]
-        internal unsafe static vc_cli.SessionListener aet(cn* self)
+        internal unsafe static vc_cli.SessionListener aet(SessionListenerRoot* self)
         {
             return (vc_cli.SessionListener)((GCHandle)new IntPtr(*(int*)(self))).Target;
         }
         [SecuritySafeCritical()]
-        internal unsafe static vc_cli.Session.ContactRequestCallback GetContactRequestCallback(co* self)
+        internal unsafe static vc_cli.Session.ContactRequestCallback GetContactRequestCallback(ContactRequestCallbackRoot* self)
         {
             return (vc_cli.Session.ContactRequestCallback)((GCHandle)new IntPtr(*(int*)(self))).Target;
         }
         [SecuritySafeCritical()]
-        internal unsafe static vc_cli.Session.GetUserNameCallback GetUserNameCallback(cp* self)
+        internal unsafe static vc_cli.Session.GetUserNameCallback GetUserNameCallback(UserNameCallbackRoot* self)
         {
             return (vc_cli.Session.GetUserNameCallback)((GCHandle)new IntPtr(*(int*)(self))).Target;
         }
@@ -105,14 +105,14 @@ namespace vc_cli
             ((GCHandle)new IntPtr(*(int*)(self))).Free();
             *(int*)(self) = 0;
         }
-        internal unsafe static cn* InitSessionListenerRoot(cn* self) => (cn*)InitRoot(self);
-        internal unsafe static void FreeSessionListenerRoot(cn* self) => FreeRoot(self);
-        internal unsafe static co* InitContactRequestCallbackRoot(co* self) => (co*)InitRoot(self);
-        internal unsafe static void FreeContactRequestCallbackRoot(co* self) => FreeRoot(self);
-        internal unsafe static cp* InitUserNameCallbackRoot(cp* self) => (cp*)InitRoot(self);
-        internal unsafe static void FreeUserNameCallbackRoot(cp* self) => FreeRoot(self);
-        internal unsafe static cq* InitMessageHandlerRoot(cq* self) => (cq*)InitRoot(self);
-        internal unsafe static void FreeMessageHandlerRoot(cq* self) => FreeRoot(self);
+        internal unsafe static SessionListenerRoot* InitSessionListenerRoot(SessionListenerRoot* self) => (SessionListenerRoot*)InitRoot(self);
+        internal unsafe static void FreeSessionListenerRoot(SessionListenerRoot* self) => FreeRoot(self);
+        internal unsafe static ContactRequestCallbackRoot* InitContactRequestCallbackRoot(ContactRequestCallbackRoot* self) => (ContactRequestCallbackRoot*)InitRoot(self);
+        internal unsafe static void FreeContactRequestCallbackRoot(ContactRequestCallbackRoot* self) => FreeRoot(self);
+        internal unsafe static UserNameCallbackRoot* InitUserNameCallbackRoot(UserNameCallbackRoot* self) => (UserNameCallbackRoot*)InitRoot(self);
+        internal unsafe static void FreeUserNameCallbackRoot(UserNameCallbackRoot* self) => FreeRoot(self);
+        internal unsafe static MessageHandlerRoot* InitMessageHandlerRoot(MessageHandlerRoot* self) => (MessageHandlerRoot*)InitRoot(self);
+        internal unsafe static void FreeMessageHandlerRoot(MessageHandlerRoot* self) => FreeRoot(self);
 
         /// <summary>
         /// The vcc_create calls build a native glue object with its root set to the managed target.
@@ -262,7 +262,7 @@ namespace vc_cli
             vc_cli.SessionException exception = ToSessionException(error);
             try
             {
-                aet((cn*)(unchecked((void*)((long)self + 4L)))).onError(exception);
+                aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(exception);
             }
             catch (Exception ex)
             {
@@ -284,7 +284,7 @@ namespace vc_cli
             vc_cli.Contact contact2 = ToContact(contact);
             try
             {
-                GetContactChangedListener((br*)(unchecked((void*)((long)self + 4L)))).onContactPresenceChange(contact2);
+                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactPresenceChange(contact2);
             }
             catch (Exception ex)
             {
@@ -303,7 +303,7 @@ namespace vc_cli
             vc_cli.Contact contact2 = ToContact(contact);
             try
             {
-                GetContactChangedListener((br*)(unchecked((void*)((long)self + 4L)))).onContactListChange(contact2, (vc_cli.ContactChangedListener.Reason)reason);
+                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactListChange(contact2, (vc_cli.ContactChangedListener.Reason)reason);
             }
             catch (Exception ex)
             {
@@ -326,7 +326,7 @@ namespace vc_cli
                 LocalMessage message = new LocalMessage();
                 message.SetProtocol(new string(protocol));
                 message.SetBody(new JSONObject(new string(body)));
-                ResolveMessageHandler((cq*)(unchecked((void*)((long)self + 4L)))).onMessage(new string(from), message);
+                ResolveMessageHandler((MessageHandlerRoot*)(unchecked((void*)((long)self + 4L)))).onMessage(new string(from), message);
             }
             catch (Exception ex)
             {
@@ -338,19 +338,19 @@ namespace vc_cli
         }
         internal unsafe static void OnContactRequestSuccess(SessionContactRequestCallback* self, char* cid)
         {
-            GetContactRequestCallback((co*)(unchecked((void*)((long)self + 4L))))?.onContactRequestSuccess(new string(cid));
+            GetContactRequestCallback((ContactRequestCallbackRoot*)(unchecked((void*)((long)self + 4L))))?.onContactRequestSuccess(new string(cid));
         }
         internal unsafe static void OnContactRequestFail(SessionContactRequestCallback* self, vc.VCException* error)
         {
-            GetContactRequestCallback((co*)(unchecked((void*)((long)self + 4L))))?.onContactRequestFail(ToSessionException(error));
+            GetContactRequestCallback((ContactRequestCallbackRoot*)(unchecked((void*)((long)self + 4L))))?.onContactRequestFail(ToSessionException(error));
         }
         internal unsafe static void OnGetUserNameSuccess(SessionGetUserNameCallback* self, char* userName)
         {
-            GetUserNameCallback((cp*)(unchecked((void*)((long)self + 4L))))?.onGetUserNameSuccess(new string(userName));
+            GetUserNameCallback((UserNameCallbackRoot*)(unchecked((void*)((long)self + 4L))))?.onGetUserNameSuccess(new string(userName));
         }
         internal unsafe static void OnGetUserNameFail(SessionGetUserNameCallback* self, vc.VCException* error)
         {
-            GetUserNameCallback((cp*)(unchecked((void*)((long)self + 4L))))?.onGetUserNameFail(ToSessionException(error));
+            GetUserNameCallback((UserNameCallbackRoot*)(unchecked((void*)((long)self + 4L))))?.onGetUserNameFail(ToSessionException(error));
         }
         /// <summary>
         /// Same null-target rule as the other log-upload handlers; the error code is the int at +520.
@@ -360,7 +360,7 @@ namespace vc_cli
             Logger.getInstance().debug("LogUploadClientCallback::onError()", new object[]
             {
             });
-            ce* ptr = (ce*)unchecked((void*)((long)self + 4L));
+            LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
             if (GetLogUploadCallback(ptr) != null)
             {
                 ResolveLogUploadCallback(ptr).onError(new vc_cli.LogUploadClient.LogUploadClientException((vc_cli.LogUploadClient.LogUploadError)(*(int*)((byte*)error + 520)), new string((char*)error)));
@@ -378,7 +378,7 @@ namespace vc_cli
             vc_cli.Contact contact2 = ToContact(contact);
             try
             {
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onRinging(contact2, isPrivate);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRinging(contact2, isPrivate);
             }
             catch (Exception ex)
             {
@@ -387,7 +387,7 @@ namespace vc_cli
                     ex.Message
                 });
                 vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onRinging() [" + ex.Message + "]");
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
             }
         }
         internal unsafe static void OnAccepted(VCConferenceListener* self, vc.Contact* contact)
@@ -398,7 +398,7 @@ namespace vc_cli
             vc_cli.Contact contact2 = ToContact(contact);
             try
             {
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onAccepted(contact2);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAccepted(contact2);
             }
             catch (Exception ex)
             {
@@ -407,7 +407,7 @@ namespace vc_cli
                     ex.Message
                 });
                 vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onAccepted() [" + ex.Message + "]");
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
             }
         }
         internal unsafe static void OnRejected(VCConferenceListener* self, vc.Contact* contact)
@@ -418,7 +418,7 @@ namespace vc_cli
             vc_cli.Contact contact2 = ToContact(contact);
             try
             {
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onRejected(contact2);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRejected(contact2);
             }
             catch (Exception ex)
             {
@@ -427,7 +427,7 @@ namespace vc_cli
                     ex.Message
                 });
                 vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onRejected() [" + ex.Message + "]");
-                GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
             }
         }
         /// <summary>
@@ -439,14 +439,14 @@ namespace vc_cli
             {
             });
             List<vc_cli.Contact> attendees = ToContactList(list, count);
-            GetAttendeeListCallback((ba*)(unchecked((void*)((long)self + 4L)))).onGetAttendeeListSuccess(attendees);
+            GetAttendeeListCallback((AttendeeListCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onGetAttendeeListSuccess(attendees);
         }
         internal unsafe static void OnGetAttendeeListFail(ConferenceGetAttendeeListCallback* self, vc.VCException* error)
         {
             Logger.getInstance().debug("ConferenceGetAttendeeListCallback::onGetAttendeeListFail()", new object[]
             {
             });
-            GetAttendeeListCallback((ba*)(unchecked((void*)((long)self + 4L)))).onGetAttendeeListFail(ToConferenceException(error));
+            GetAttendeeListCallback((AttendeeListCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onGetAttendeeListFail(ToConferenceException(error));
         }
     }
 }

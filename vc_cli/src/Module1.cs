@@ -53,7 +53,7 @@ internal partial class Module1
     /// InitConferenceListenerRoot must have run first.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static az* SetConferenceListener(az* self, vc_cli.ConferenceListener target)
+    internal unsafe static ConferenceListenerRoot* SetConferenceListener(ConferenceListenerRoot* self, vc_cli.ConferenceListener target)
     {
         // The first 4 bytes of the root hold the GCHandle as a 32-bit int. Every Init, Set, Get
         // and Free helper in this file reads and writes that same slot.
@@ -67,7 +67,7 @@ internal partial class Module1
     /// Same retargeting rule as SetConferenceListener. The root must already be initialised.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static ba* SetAttendeeListCallback(ba* self, vc_cli.Conference.GetAttendeeListCallback target)
+    internal unsafe static AttendeeListCallbackRoot* SetAttendeeListCallback(AttendeeListCallbackRoot* self, vc_cli.Conference.GetAttendeeListCallback target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -78,7 +78,7 @@ internal partial class Module1
     /// Same retargeting rule as SetConferenceListener. The root must already be initialised.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static bb* SetShareStatusCallback(bb* self, vc_cli.Conference.ShareStatusCallback target)
+    internal unsafe static ShareStatusCallbackRoot* SetShareStatusCallback(ShareStatusCallbackRoot* self, vc_cli.Conference.ShareStatusCallback target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -104,7 +104,7 @@ internal partial class Module1
         {
             // The managed root is found 4 bytes past the start of the native listener. Every
             // conference handler uses this same offset.
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceActive(isPrivate, conferenceId);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceActive(isPrivate, conferenceId);
         }
         catch (Exception ex)
         {
@@ -115,7 +115,7 @@ internal partial class Module1
             // The message keeps the event name and the original text. This lets the listener tell
             // which callback failed.
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onConferenceActive() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnConferenceEnded(VCConferenceListener* self)
@@ -125,7 +125,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceEnded();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceEnded();
         }
         catch (Exception ex)
         {
@@ -134,7 +134,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onConferenceEnded() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnInviteCancelled(VCConferenceListener* self)
@@ -144,7 +144,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onInviteCancelled();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onInviteCancelled();
         }
         catch (Exception ex)
         {
@@ -153,7 +153,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onInviteCancelled() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnInviteTrying(VCConferenceListener* self)
@@ -163,7 +163,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onInviteTrying();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onInviteTrying();
         }
         catch (Exception ex)
         {
@@ -172,7 +172,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onInviteTrying() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnInviting(VCConferenceListener* self)
@@ -182,7 +182,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onInviting();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onInviting();
         }
         catch (Exception ex)
         {
@@ -191,7 +191,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onInviting() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnJoinAccepted(VCConferenceListener* self, char* confId)
@@ -202,7 +202,7 @@ internal partial class Module1
         string conferenceId = new string(confId);
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onJoinAccepted(conferenceId);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onJoinAccepted(conferenceId);
         }
         catch (Exception ex)
         {
@@ -211,7 +211,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onJoinAccepted() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnLeaving(VCConferenceListener* self)
@@ -221,7 +221,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onLeaving();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLeaving();
         }
         catch (Exception ex)
         {
@@ -230,7 +230,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onLeaving() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     internal unsafe static void OnRoomCreated(VCConferenceListener* self)
@@ -240,7 +240,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onRoomCreated();
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRoomCreated();
         }
         catch (Exception ex)
         {
@@ -249,7 +249,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onRoomCreated() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     /// <summary>
@@ -263,7 +263,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onShare(isAdding);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onShare(isAdding);
         }
         catch (Exception ex)
         {
@@ -272,7 +272,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onShare() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     /// <summary>
@@ -287,7 +287,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onKeyNotice(code, count);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onKeyNotice(code, count);
         }
         catch (Exception ex)
         {
@@ -296,7 +296,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onKeyNotice() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     /// <summary>
@@ -315,7 +315,7 @@ internal partial class Module1
         });
         try
         {
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onParticipantClicked(participantId, (vc_cli.MediaType)media_type, (vc_cli.ButtonId)buttonId, count);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onParticipantClicked(participantId, (vc_cli.MediaType)media_type, (vc_cli.ButtonId)buttonId, count);
         }
         catch (Exception ex)
         {
@@ -324,7 +324,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.ConferenceException error = new vc_cli.ConferenceException(vc_cli.ConferenceException.ConferenceError.INTERNAL_ERROR, vc_cli.ConferenceException.ConferenceDetailError.CONFERENCE_ERROR_UNKNOWN, "Error in onParticipantClicked() [" + ex.Message + "]");
-            GetConferenceListener((az*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
+            GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onConferenceError(error);
         }
     }
     /// <summary>
@@ -339,7 +339,7 @@ internal partial class Module1
         // The native window handle is wrapped as an IntPtr without being checked. A null handle
         // becomes IntPtr.Zero.
         IntPtr windowHandle2 = new IntPtr(unchecked((void*)windowHandle));
-        GetShareStatusCallback((bb*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, windowHandle2);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, windowHandle2);
     }
     internal unsafe static void OnRemoveShare(ConferenceShareStatusCallback* self, [MarshalAs(UnmanagedType.U1)] bool succeeded, HWND__* windowHandle)
     {
@@ -347,7 +347,7 @@ internal partial class Module1
         {
         });
         IntPtr windowHandle2 = new IntPtr(unchecked((void*)windowHandle));
-        GetShareStatusCallback((bb*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, windowHandle2);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, windowHandle2);
     }
     /// <summary>
     /// This overload carries a device path instead of a window handle. The two overloads differ
@@ -360,7 +360,7 @@ internal partial class Module1
         });
         // Copies up to the first null character. A null pointer gives an empty string.
         string devicePath2 = new string(devicePath);
-        GetShareStatusCallback((bb*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, devicePath2);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, devicePath2);
     }
     internal unsafe static void OnRemoveShare(ConferenceShareStatusCallback* self, [MarshalAs(UnmanagedType.U1)] bool succeeded, char* devicePath)
     {
@@ -368,7 +368,7 @@ internal partial class Module1
         {
         });
         string devicePath2 = new string(devicePath);
-        GetShareStatusCallback((bb*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, devicePath2);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, devicePath2);
     }
     /// <summary>
     /// Allocates a normal GCHandle with no target yet and stores it in the root's first 4 bytes.
@@ -376,7 +376,7 @@ internal partial class Module1
     /// exactly one Free, or the handle leaks.
     /// </summary>
     [DebuggerStepThrough(), SecuritySafeCritical()]
-    internal unsafe static az* InitConferenceListenerRoot(az* self)
+    internal unsafe static ConferenceListenerRoot* InitConferenceListenerRoot(ConferenceListenerRoot* self)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)(self) = (int)handlePtr.ToPointer();
@@ -387,7 +387,7 @@ internal partial class Module1
     /// or Set must not be called on this root after this point.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeConferenceListenerRoot(az* self)
+    internal unsafe static void FreeConferenceListenerRoot(ConferenceListenerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -399,7 +399,7 @@ internal partial class Module1
     /// cast throws if the target is some other type.
     /// </summary>
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.ConferenceListener GetConferenceListener(az* self)
+    internal unsafe static vc_cli.ConferenceListener GetConferenceListener(ConferenceListenerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -409,7 +409,7 @@ internal partial class Module1
     /// Same allocate-empty-handle rule as InitConferenceListenerRoot.
     /// </summary>
     [DebuggerStepThrough(), SecuritySafeCritical()]
-    internal unsafe static ba* InitAttendeeListCallbackRoot(ba* self)
+    internal unsafe static AttendeeListCallbackRoot* InitAttendeeListCallbackRoot(AttendeeListCallbackRoot* self)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)(self) = (int)handlePtr.ToPointer();
@@ -419,7 +419,7 @@ internal partial class Module1
     /// Frees the handle and zeroes the slot. The root must not be used afterwards.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeAttendeeListCallbackRoot(ba* self)
+    internal unsafe static void FreeAttendeeListCallbackRoot(AttendeeListCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -427,7 +427,7 @@ internal partial class Module1
         *(int*)(self) = 0;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.Conference.GetAttendeeListCallback GetAttendeeListCallback(ba* self)
+    internal unsafe static vc_cli.Conference.GetAttendeeListCallback GetAttendeeListCallback(AttendeeListCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -437,14 +437,14 @@ internal partial class Module1
     /// Same allocate-empty-handle rule as InitConferenceListenerRoot.
     /// </summary>
     [DebuggerStepThrough(), SecuritySafeCritical()]
-    internal unsafe static bb* InitShareStatusCallbackRoot(bb* self)
+    internal unsafe static ShareStatusCallbackRoot* InitShareStatusCallbackRoot(ShareStatusCallbackRoot* self)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)(self) = (int)handlePtr.ToPointer();
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeShareStatusCallbackRoot(bb* self)
+    internal unsafe static void FreeShareStatusCallbackRoot(ShareStatusCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -452,7 +452,7 @@ internal partial class Module1
         *(int*)(self) = 0;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.Conference.ShareStatusCallback GetShareStatusCallback(bb* self)
+    internal unsafe static vc_cli.Conference.ShareStatusCallback GetShareStatusCallback(ShareStatusCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -462,14 +462,14 @@ internal partial class Module1
     /// Same allocate-empty-handle rule as InitConferenceListenerRoot.
     /// </summary>
     [DebuggerStepThrough(), SecuritySafeCritical()]
-    internal unsafe static br* InitContactChangedListenerRoot(br* self)
+    internal unsafe static ContactChangedListenerRoot* InitContactChangedListenerRoot(ContactChangedListenerRoot* self)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)(self) = (int)handlePtr.ToPointer();
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeContactChangedListenerRoot(br* self)
+    internal unsafe static void FreeContactChangedListenerRoot(ContactChangedListenerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -477,7 +477,7 @@ internal partial class Module1
         *(int*)(self) = 0;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.ContactChangedListener GetContactChangedListener(br* self)
+    internal unsafe static vc_cli.ContactChangedListener GetContactChangedListener(ContactChangedListenerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -506,7 +506,7 @@ internal partial class Module1
         {
         });
         // The managed root sits 4 bytes past the start of the native callback object.
-        ce* ptr = (ce*)unchecked((void*)((long)self + 4L));
+        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
         if (GetLogUploadCallback(ptr) != null)
         {
             ResolveLogUploadCallback(ptr).onCanceled();
@@ -517,7 +517,7 @@ internal partial class Module1
         Logger.getInstance().debug("LogUploadClientCallback::onFinished()", new object[]
         {
         });
-        ce* ptr = (ce*)unchecked((void*)((long)self + 4L));
+        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
         if (GetLogUploadCallback(ptr) != null)
         {
             ResolveLogUploadCallback(ptr).onFinished();
@@ -531,7 +531,7 @@ internal partial class Module1
         Logger.getInstance().debug("LogUploadClientCallback::onProgress()", new object[]
         {
         });
-        ce* ptr = (ce*)unchecked((void*)((long)self + 4L));
+        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
         if (GetLogUploadCallback(ptr) != null)
         {
             ResolveLogUploadCallback(ptr).onProgress(progress, total);
@@ -541,14 +541,14 @@ internal partial class Module1
     /// Same allocate-empty-handle rule as InitConferenceListenerRoot.
     /// </summary>
     [DebuggerStepThrough(), SecuritySafeCritical()]
-    internal unsafe static ce* InitLogUploadCallbackRoot(ce* self)
+    internal unsafe static LogUploadCallbackRoot* InitLogUploadCallbackRoot(LogUploadCallbackRoot* self)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)(self) = (int)handlePtr.ToPointer();
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeLogUploadCallbackRoot(ce* self)
+    internal unsafe static void FreeLogUploadCallbackRoot(LogUploadCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -556,7 +556,7 @@ internal partial class Module1
         *(int*)(self) = 0;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static ce* SetLogUploadCallback(ce* self, vc_cli.LogUploadClient.Callback target)
+    internal unsafe static LogUploadCallbackRoot* SetLogUploadCallback(LogUploadCallbackRoot* self, vc_cli.LogUploadClient.Callback target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -564,7 +564,7 @@ internal partial class Module1
         return self;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.LogUploadClient.Callback GetLogUploadCallback(ce* self)
+    internal unsafe static vc_cli.LogUploadClient.Callback GetLogUploadCallback(LogUploadCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -574,7 +574,7 @@ internal partial class Module1
     /// Reads the same slot as GetLogUploadCallback and returns the same target.
     /// </summary>
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.LogUploadClient.Callback ResolveLogUploadCallback(ce* self)
+    internal unsafe static vc_cli.LogUploadClient.Callback ResolveLogUploadCallback(LogUploadCallbackRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -599,26 +599,26 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void OnRecordingStarted(vc_cli.RecordListenerImpl* self)
     {
-        GetRecorder((ci*)(unchecked((void*)((long)self + 4L)))).onRecordingStarted();
+        GetRecorder((RecorderRoot*)(unchecked((void*)((long)self + 4L)))).onRecordingStarted();
     }
     internal unsafe static void OnRecordingCompleted(vc_cli.RecordListenerImpl* self, char* fileName)
     {
-        GetRecorder((ci*)(unchecked((void*)((long)self + 4L)))).onRecordingCompleted(fileName);
+        GetRecorder((RecorderRoot*)(unchecked((void*)((long)self + 4L)))).onRecordingCompleted(fileName);
     }
     internal unsafe static void OnRecordingError(vc_cli.RecordListenerImpl* self, vc.RecorderException* ex)
     {
-        GetRecorder((ci*)(unchecked((void*)((long)self + 4L)))).onRecordingError(ex);
+        GetRecorder((RecorderRoot*)(unchecked((void*)((long)self + 4L)))).onRecordingError(ex);
     }
     internal unsafe static void OnRecordingVideoFrameChanged(vc_cli.RecordListenerImpl* self, vc.Recorder.EncodingAttribute.Size* frameSize, vc.Recorder.VideoSourceType videoSourceType, [MarshalAs(UnmanagedType.U1)] bool frameMismatch)
     {
-        GetRecorder((ci*)(unchecked((void*)((long)self + 4L)))).onRecordingVideoFrameChanged(frameSize, videoSourceType, frameMismatch);
+        GetRecorder((RecorderRoot*)(unchecked((void*)((long)self + 4L)))).onRecordingVideoFrameChanged(frameSize, videoSourceType, frameMismatch);
     }
     /// <summary>
     /// Frees the recorder handle first, then frees the memory only when bit 0 of flags is set.
     /// </summary>
     internal unsafe static void* DeleteRecordListener(vc_cli.RecordListenerImpl* self, uint flags)
     {
-        FreeRecorderRoot((ci*)(unchecked((void*)((long)self + 4L))));
+        FreeRecorderRoot((RecorderRoot*)(unchecked((void*)((long)self + 4L))));
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -630,21 +630,21 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DestroyRecordListener(vc_cli.RecordListenerImpl* self)
     {
-        FreeRecorderRoot((ci*)(unchecked((void*)((long)self + 4L))));
+        FreeRecorderRoot((RecorderRoot*)(unchecked((void*)((long)self + 4L))));
     }
     /// <summary>
     /// Unlike the other roots, this handle is created already pointing at the Recorder, and there
     /// is no Set helper for it. It is released by FreeRecorderRoot, which both recorder teardown
     /// paths call.
     /// </summary>
-    internal unsafe static ci* InitRecorderRoot(ci* self, vc_cli.Recorder target)
+    internal unsafe static RecorderRoot* InitRecorderRoot(RecorderRoot* self, vc_cli.Recorder target)
     {
         IntPtr handlePtr = (IntPtr)GCHandle.Alloc(target);
         *(int*)(self) = (int)handlePtr.ToPointer();
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static void FreeRecorderRoot(ci* self)
+    internal unsafe static void FreeRecorderRoot(RecorderRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -652,7 +652,7 @@ internal partial class Module1
         *(int*)(self) = 0;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.Recorder GetRecorder(ci* self)
+    internal unsafe static vc_cli.Recorder GetRecorder(RecorderRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -774,7 +774,7 @@ internal partial class Module1
     /// Retargets the existing handle. The root must already be initialised.
     /// </summary>
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static cn* SetSessionListener(cn* self, vc_cli.SessionListener target)
+    internal unsafe static SessionListenerRoot* SetSessionListener(SessionListenerRoot* self, vc_cli.SessionListener target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -782,7 +782,7 @@ internal partial class Module1
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static co* SetContactRequestCallback(co* self, vc_cli.Session.ContactRequestCallback target)
+    internal unsafe static ContactRequestCallbackRoot* SetContactRequestCallback(ContactRequestCallbackRoot* self, vc_cli.Session.ContactRequestCallback target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -790,7 +790,7 @@ internal partial class Module1
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static cp* SetUserNameCallback(cp* self, vc_cli.Session.GetUserNameCallback target)
+    internal unsafe static UserNameCallbackRoot* SetUserNameCallback(UserNameCallbackRoot* self, vc_cli.Session.GetUserNameCallback target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -798,7 +798,7 @@ internal partial class Module1
         return self;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static cq* SetMessageHandler(cq* self, vc_cli.MessageHandler target)
+    internal unsafe static MessageHandlerRoot* SetMessageHandler(MessageHandlerRoot* self, vc_cli.MessageHandler target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -806,7 +806,7 @@ internal partial class Module1
         return self;
     }
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.MessageHandler GetMessageHandler(cq* self)
+    internal unsafe static vc_cli.MessageHandler GetMessageHandler(MessageHandlerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -816,14 +816,14 @@ internal partial class Module1
     /// Reads the same slot as GetMessageHandler and returns the same target.
     /// </summary>
     [SecuritySafeCritical()]
-    internal unsafe static vc_cli.MessageHandler ResolveMessageHandler(cq* self)
+    internal unsafe static vc_cli.MessageHandler ResolveMessageHandler(MessageHandlerRoot* self)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
         return (vc_cli.MessageHandler)handle.Target;
     }
     [DebuggerStepThrough(), SecurityCritical()]
-    internal unsafe static br* SetContactChangedListener(br* self, vc_cli.ContactChangedListener target)
+    internal unsafe static ContactChangedListenerRoot* SetContactChangedListener(ContactChangedListenerRoot* self, vc_cli.ContactChangedListener target)
     {
         IntPtr handlePtr = new IntPtr(*(int*)(self));
         GCHandle handle = (GCHandle)handlePtr;
@@ -842,7 +842,7 @@ internal partial class Module1
         });
         try
         {
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onAuthSuccess();
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAuthSuccess();
         }
         catch (Exception ex)
         {
@@ -851,7 +851,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onAuthSuccess() [" + ex.Message + "]");
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
     internal unsafe static void OnLogin(VCSessionListener* self)
@@ -861,7 +861,7 @@ internal partial class Module1
         });
         try
         {
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onLogin();
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogin();
         }
         catch (Exception ex)
         {
@@ -870,7 +870,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onLogin() [" + ex.Message + "]");
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
     internal unsafe static void OnLogout(VCSessionListener* self, char* message)
@@ -883,7 +883,7 @@ internal partial class Module1
         string message2 = new string(message);
         try
         {
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onLogout(message2);
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogout(message2);
         }
         catch (Exception ex)
         {
@@ -892,7 +892,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onLogout() [" + ex.Message + "]");
-            aet((cn*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
 }

@@ -104,19 +104,19 @@ namespace vc_cli
 
         public unsafe void getAttendeeList(GetAttendeeListCallback getAttendeeListCallback)
         {
-            Module1.SetAttendeeListCallback((ba*)((byte*)m_getAttendeeListCallback + 4), getAttendeeListCallback);
+            Module1.SetAttendeeListCallback((AttendeeListCallbackRoot*)((byte*)m_getAttendeeListCallback + 4), getAttendeeListCallback);
             vc.Conference.getAttendeeList(m_vcConference, m_getAttendeeListCallback);
         }
 
         public unsafe void addShare(IntPtr windowHandle, ShareStatusCallback callback)
         {
-            Module1.SetShareStatusCallback((bb*)((byte*)m_shareStatusAddCallback + 4), callback);
+            Module1.SetShareStatusCallback((ShareStatusCallbackRoot*)((byte*)m_shareStatusAddCallback + 4), callback);
             vc.Conference.addShare(m_vcConference, (HWND__*)windowHandle.ToPointer(), m_shareStatusAddCallback);
         }
 
         public unsafe void removeShare(ShareStatusCallback callback)
         {
-            Module1.SetShareStatusCallback((bb*)((byte*)m_shareStatusRemoveCallback + 4), callback);
+            Module1.SetShareStatusCallback((ShareStatusCallbackRoot*)((byte*)m_shareStatusRemoveCallback + 4), callback);
             vc.Conference.removeShare(m_vcConference, m_shareStatusRemoveCallback);
         }
 

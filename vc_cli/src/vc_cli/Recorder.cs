@@ -44,7 +44,7 @@ namespace vc_cli
             m_vcRecorder = recorder;
             m_listeners = new List<RecordListener>();
             m_recorderListener = (RecordListenerImpl*)Module1.@new(8);
-            Module1.InitRecorderRoot((ci*)((byte*)m_recorderListener + 4), this);
+            Module1.InitRecorderRoot((RecorderRoot*)((byte*)m_recorderListener + 4), this);
             vc.Recorder.setListener(m_vcRecorder, m_recorderListener);
         }
 

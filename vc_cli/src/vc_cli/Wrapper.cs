@@ -126,7 +126,7 @@ namespace vc_cli
         /// </summary>
         public unsafe void upload(string[] filePaths, LogUploadClient.Callback callback)
         {
-            Module1.SetLogUploadCallback((ce*)((byte*)m_logUploadCallback + 4), callback);
+            Module1.SetLogUploadCallback((LogUploadCallbackRoot*)((byte*)m_logUploadCallback + 4), callback);
             char** paths = Module1.AllocStrings(filePaths);
             try
             {
