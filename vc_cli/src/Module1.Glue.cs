@@ -60,23 +60,23 @@ namespace vc_cli
         /// <summary>
         /// The teardown calls free the managed root at +4 and leave the memory to delete.
         /// </summary>
-        internal unsafe static void abc(ConferenceGetAttendeeListCallback* self) => FreeAttendeeListCallbackRoot(&self->root);
-        internal unsafe static void abg(ConferenceShareStatusCallback* self) => FreeShareStatusCallbackRoot(&self->root);
-        internal unsafe static void aal(VCConferenceListener* self) => FreeConferenceListenerRoot(&self->root);
-        internal unsafe static void aca(LogUploadClientCallback* self) => FreeLogUploadCallbackRoot(&self->root);
-        internal unsafe static void adw(SessionContactRequestCallback* self) => FreeContactRequestCallbackRoot(&self->root);
-        internal unsafe static void aea(SessionGetUserNameCallback* self) => FreeUserNameCallbackRoot(&self->root);
-        internal unsafe static void aed(SessionUploadLogFileCallback* self) => FreeLogUploadCallbackRoot(&self->root);
-        internal unsafe static void aej(LocalMessageHandler* self) => FreeMessageHandlerRoot(&self->root);
-        internal unsafe static void adq(VCSessionListener* self) => FreeSessionListenerRoot(&self->root);
-        internal unsafe static void abt(VCContactChangedListener* self) => FreeContactChangedListenerRoot(&self->root);
+        internal unsafe static void DestroyAttendeeListCallback(ConferenceGetAttendeeListCallback* self) => FreeAttendeeListCallbackRoot(&self->root);
+        internal unsafe static void DestroyShareStatusCallback(ConferenceShareStatusCallback* self) => FreeShareStatusCallbackRoot(&self->root);
+        internal unsafe static void DestroyConferenceListener(VCConferenceListener* self) => FreeConferenceListenerRoot(&self->root);
+        internal unsafe static void DestroyLogUploadCallback(LogUploadClientCallback* self) => FreeLogUploadCallbackRoot(&self->root);
+        internal unsafe static void DestroyContactRequestCallback(SessionContactRequestCallback* self) => FreeContactRequestCallbackRoot(&self->root);
+        internal unsafe static void DestroyUserNameCallback(SessionGetUserNameCallback* self) => FreeUserNameCallbackRoot(&self->root);
+        internal unsafe static void DestroyUploadLogFileCallback(SessionUploadLogFileCallback* self) => FreeLogUploadCallbackRoot(&self->root);
+        internal unsafe static void DestroyMessageHandler(LocalMessageHandler* self) => FreeMessageHandlerRoot(&self->root);
+        internal unsafe static void DestroySessionListener(VCSessionListener* self) => FreeSessionListenerRoot(&self->root);
+        internal unsafe static void DestroyContactChangedListener(VCContactChangedListener* self) => FreeContactChangedListenerRoot(&self->root);
         /// <summary>
         /// The native exception keeps its text inline, so there is nothing to release.
         /// </summary>
-        internal unsafe static void anb(vc.VCException* self) { }
+        internal unsafe static void DestroyVCException(vc.VCException* self) { }
 
         [SecuritySafeCritical()]
-        internal unsafe static vc_cli.SessionListener aet(SessionListenerRoot* self)
+        internal unsafe static vc_cli.SessionListener GetSessionListener(SessionListenerRoot* self)
         {
             return (vc_cli.SessionListener)((GCHandle)new IntPtr(*(int*)(self))).Target;
         }
@@ -179,27 +179,27 @@ namespace vc_cli
         internal unsafe static void vcc_deleteConferenceListener(VCConferenceListener* self)
         {
             vc.Conference.removeListener(self);
-            aal(self);
+            DestroyConferenceListener(self);
         }
         internal unsafe static void vcc_deleteLocalMessage(LocalMessageHandler* self)
         {
             vc.Session.removeMessageHandler(self);
-            aej(self);
+            DestroyMessageHandler(self);
         }
         internal unsafe static void vcc_Conference_unset_GetAttendeeListCallback(ConferenceGetAttendeeListCallback* self)
         {
             vc.Conference.unsetCallback(self);
-            abc(self);
+            DestroyAttendeeListCallback(self);
         }
         internal unsafe static void vcc_Conference_unset_AddShareCallback(ConferenceShareStatusCallback* self)
         {
             vc.Conference.unsetCallback(self);
-            abg(self);
+            DestroyShareStatusCallback(self);
         }
         internal unsafe static void vcc_Conference_unset_RemoveShareCallback(ConferenceShareStatusCallback* self)
         {
             vc.Conference.unsetCallback(self);
-            abg(self);
+            DestroyShareStatusCallback(self);
         }
         internal static void vcc_deleteConferenceAllInstance()
         {
@@ -262,7 +262,7 @@ namespace vc_cli
             vc_cli.SessionException exception = ToSessionException(error);
             try
             {
-                aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(exception);
+                GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(exception);
             }
             catch (Exception ex)
             {

@@ -9,13 +9,13 @@ namespace vc_cli;
 internal partial class Module1
 {
     /// <summary>
-    /// Runs the teardown call abc on the callback, then frees its memory only when bit 0 of flags
-    /// is set. With bit 0 clear the object is torn down in place and its storage stays with the
-    /// caller. The same pointer is returned either way.
+    /// Runs the teardown call DestroyAttendeeListCallback on the callback, then frees its memory
+    /// only when bit 0 of flags is set. With bit 0 clear the object is torn down in place and its
+    /// storage stays with the caller. The same pointer is returned either way.
     /// </summary>
     internal unsafe static void* DeleteAttendeeListCallback(ConferenceGetAttendeeListCallback* self, uint flags)
     {
-        abc(self);
+        DestroyAttendeeListCallback(self);
         // Bit 0 of flags means "free the memory too". Other bits are ignored here.
         if (unchecked((flags & 1U)) != 0)
         {
@@ -24,12 +24,12 @@ internal partial class Module1
         return self;
     }
     /// <summary>
-    /// Same teardown-then-maybe-free rule as DeleteAttendeeListCallback, with abg as the teardown
-    /// call.
+    /// Same teardown-then-maybe-free rule as DeleteAttendeeListCallback, with
+    /// DestroyShareStatusCallback as the teardown call.
     /// </summary>
     internal unsafe static void* DeleteShareStatusCallback(ConferenceShareStatusCallback* self, uint flags)
     {
-        abg(self);
+        DestroyShareStatusCallback(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -37,11 +37,11 @@ internal partial class Module1
         return self;
     }
     /// <summary>
-    /// Same teardown-then-maybe-free rule, with aal as the teardown call.
+    /// Same teardown-then-maybe-free rule, with DestroyConferenceListener as the teardown call.
     /// </summary>
     internal unsafe static void* DeleteConferenceListener(VCConferenceListener* self, uint flags)
     {
-        aal(self);
+        DestroyConferenceListener(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -581,11 +581,11 @@ internal partial class Module1
         return (vc_cli.LogUploadClient.Callback)handle.Target;
     }
     /// <summary>
-    /// Same teardown-then-maybe-free rule, with aca as the teardown call.
+    /// Same teardown-then-maybe-free rule, with DestroyLogUploadCallback as the teardown call.
     /// </summary>
     internal unsafe static void* DeleteLogUploadCallback(LogUploadClientCallback* self, uint flags)
     {
-        aca(self);
+        DestroyLogUploadCallback(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -696,11 +696,11 @@ internal partial class Module1
         return self;
     }
     /// <summary>
-    /// Delegates to anb on the exception viewed as its vc.VCException base.
+    /// Delegates to DestroyVCException on the exception viewed as its vc.VCException base.
     /// </summary>
     internal unsafe static void DestroyQuestionnaireException(vc.QuestionnaireClient.QuestionnaireClientException* self)
     {
-        anb((vc.VCException*)self);
+        DestroyVCException((vc.VCException*)self);
     }
     /// <summary>
     /// The error value is the int stored 520 bytes into the exception, the same offset that
@@ -711,11 +711,11 @@ internal partial class Module1
         return (vc.QuestionnaireClient.QuestionnaireError)(*(int*)(unchecked((void*)((long)self + 520L))));
     }
     /// <summary>
-    /// Same teardown-then-maybe-free rule, with adw as the teardown call.
+    /// Same teardown-then-maybe-free rule, with DestroyContactRequestCallback as the teardown call.
     /// </summary>
     internal unsafe static void* DeleteContactRequestCallback(SessionContactRequestCallback* self, uint flags)
     {
-        adw(self);
+        DestroyContactRequestCallback(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -724,7 +724,7 @@ internal partial class Module1
     }
     internal unsafe static void* DeleteUserNameCallback(SessionGetUserNameCallback* self, uint flags)
     {
-        aea(self);
+        DestroyUserNameCallback(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -733,7 +733,7 @@ internal partial class Module1
     }
     internal unsafe static void* DeleteUploadLogFileCallback(SessionUploadLogFileCallback* self, uint flags)
     {
-        aed(self);
+        DestroyUploadLogFileCallback(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -742,7 +742,7 @@ internal partial class Module1
     }
     internal unsafe static void* DeleteMessageHandler(LocalMessageHandler* self, uint flags)
     {
-        aej(self);
+        DestroyMessageHandler(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -750,11 +750,11 @@ internal partial class Module1
         return self;
     }
     /// <summary>
-    /// Same teardown-then-maybe-free rule, with adq as the teardown call.
+    /// Same teardown-then-maybe-free rule, with DestroySessionListener as the teardown call.
     /// </summary>
     internal unsafe static void* DeleteSessionListener(VCSessionListener* self, uint flags)
     {
-        adq(self);
+        DestroySessionListener(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -763,7 +763,7 @@ internal partial class Module1
     }
     internal unsafe static void* DeleteContactChangedListener(VCContactChangedListener* self, uint flags)
     {
-        abt(self);
+        DestroyContactChangedListener(self);
         if (unchecked((flags & 1U)) != 0)
         {
             delete(self);
@@ -832,8 +832,9 @@ internal partial class Module1
     }
     /// <summary>
     /// The session handlers follow the conference pattern. They log, forward to the listener
-    /// obtained through aet at offset 4, and on failure log the message and report INTERNAL_ERROR
-    /// with CONTACT_ERROR_UNKNOWN through onError. An exception thrown by onError is not caught.
+    /// obtained through GetSessionListener at offset 4, and on failure log the message and report
+    /// INTERNAL_ERROR with CONTACT_ERROR_UNKNOWN through onError. An exception thrown by onError is
+    /// not caught.
     /// </summary>
     internal unsafe static void OnAuthSuccess(VCSessionListener* self)
     {
@@ -842,7 +843,7 @@ internal partial class Module1
         });
         try
         {
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAuthSuccess();
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAuthSuccess();
         }
         catch (Exception ex)
         {
@@ -851,7 +852,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onAuthSuccess() [" + ex.Message + "]");
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
     internal unsafe static void OnLogin(VCSessionListener* self)
@@ -861,7 +862,7 @@ internal partial class Module1
         });
         try
         {
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogin();
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogin();
         }
         catch (Exception ex)
         {
@@ -870,7 +871,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onLogin() [" + ex.Message + "]");
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
     internal unsafe static void OnLogout(VCSessionListener* self, char* message)
@@ -883,7 +884,7 @@ internal partial class Module1
         string message2 = new string(message);
         try
         {
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogout(message2);
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogout(message2);
         }
         catch (Exception ex)
         {
@@ -892,7 +893,7 @@ internal partial class Module1
                 ex.Message
             });
             vc_cli.SessionException error = new vc_cli.SessionException(vc_cli.SessionException.SessionError.INTERNAL_ERROR, vc_cli.SessionException.SessionDetailError.CONTACT_ERROR_UNKNOWN, "Error in onLogout() [" + ex.Message + "]");
-            aet((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onError(error);
         }
     }
 }
