@@ -12,12 +12,12 @@ namespace vc_cli
     {
         private unsafe global::vc.InformationURIClient* m_vcInformationURIClient;
 
-        private void Release() => ayc();
+        private void Release() => ReleaseUnmanagedResources();
 
         /// <summary>
         /// Destroys the native client once; a second call finds the pointer cleared.
         /// </summary>
-        private unsafe void ayc()
+        private unsafe void ReleaseUnmanagedResources()
         {
             if (null != m_vcInformationURIClient)
             {
@@ -30,14 +30,14 @@ namespace vc_cli
         /// U1 marshals the flag as a one-byte bool instead of the default four-byte Win32 BOOL.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both branches run the same release, so native cleanup does not depend on whether the
             // call came from Dispose() or passed false.
-            if (A_0)
-                ayc();
+            if (disposing)
+                ReleaseUnmanagedResources();
             else
-                ayc();
+                ReleaseUnmanagedResources();
         }
 
         public void Dispose()
@@ -104,7 +104,7 @@ namespace vc_cli
         private unsafe global::vc.LogUploadClient* m_vcLogUploadClient;
         private unsafe LogUploadClientCallback* m_logUploadCallback;
 
-        private void Release() => aym();
+        private void Release() => ReleaseUnmanagedResources();
 
         /// <summary>
         /// <para>English:Creates a client that uploads log files for the user of the token.</para>
@@ -138,7 +138,7 @@ namespace vc_cli
             }
         }
 
-        private unsafe void aym()
+        private unsafe void ReleaseUnmanagedResources()
         {
             if (null != m_logUploadCallback)
             {
@@ -153,13 +153,14 @@ namespace vc_cli
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // Release() only forwards to aym(), so both branches end in the same cleanup.
-            if (A_0)
+            // Release() only forwards to ReleaseUnmanagedResources(), so both branches end in
+            // the same cleanup.
+            if (disposing)
                 Release();
             else
-                aym();
+                ReleaseUnmanagedResources();
         }
 
         public void Dispose()
@@ -245,7 +246,7 @@ namespace vc_cli
         {
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
         }
 
@@ -343,9 +344,9 @@ namespace vc_cli
         {
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
                 Release();
         }
 
@@ -409,9 +410,9 @@ namespace vc_cli
     {
         private unsafe global::vc.StatusLogURIClient* m_vcStatusLogURIClient;
 
-        private void Release() => ayw();
+        private void Release() => ReleaseUnmanagedResources();
 
-        private unsafe void ayw()
+        private unsafe void ReleaseUnmanagedResources()
         {
             if (null != m_vcStatusLogURIClient)
             {
@@ -421,13 +422,13 @@ namespace vc_cli
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both branches run the same release, whatever the flag.
-            if (A_0)
-                ayw();
+            if (disposing)
+                ReleaseUnmanagedResources();
             else
-                ayw();
+                ReleaseUnmanagedResources();
         }
 
         public void Dispose()
@@ -601,7 +602,7 @@ namespace vc_cli
 
         void onRecordingCompleted(string fileName);
 
-        void onRecordingError(RecorderException A_0);
+        void onRecordingError(RecorderException error);
 
         /// <summary>
         /// frameMismatch is marshaled as a one-byte bool because of U1.
