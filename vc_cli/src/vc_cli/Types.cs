@@ -182,15 +182,15 @@ namespace vc_cli.AuthClient
         public AuthClientException(AuthError error, string detailMessage)
             : base(detailMessage)
         {
-            bool flag = false;
+            bool stored = false;
             try
             {
                 this.error = error;
-                flag = true;
+                stored = true;
             }
             finally
             {
-                if (!flag)
+                if (!stored)
                     base.Dispose(true);
             }
         }

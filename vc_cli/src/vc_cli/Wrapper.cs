@@ -55,18 +55,18 @@ namespace vc_cli
             public InformationURIClientException(InformationURIClient.InformationURIError error, string detailMessage)
               : base(detailMessage)
             {
-                // flag turns true only once the error code is stored. If the try block does not
+                // stored turns true only once the error code is stored. If the try block does not
                 // finish, the finally calls base.Dispose(true) before the exception leaves the
                 // constructor.
-                bool flag = false;
+                bool stored = false;
                 try
                 {
                     this.error = error;
-                    flag = true;
+                    stored = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!stored)
                         base.Dispose(true);
                 }
             }
@@ -189,15 +189,15 @@ namespace vc_cli
             {
                 // Same guard as the other client exceptions: base.Dispose(true) runs only when
                 // storing the code does not complete.
-                bool flag = false;
+                bool stored = false;
                 try
                 {
                     this.error = error;
-                    flag = true;
+                    stored = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!stored)
                         base.Dispose(true);
                 }
             }
@@ -287,15 +287,15 @@ namespace vc_cli
             public QuestionnaireClientException(QuestionnaireClient.QuestionnaireError error, string detailMessage)
               : base(detailMessage)
             {
-                bool flag = false;
+                bool stored = false;
                 try
                 {
                     this.error = error;
-                    flag = true;
+                    stored = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!stored)
                         base.Dispose(true);
                 }
             }
@@ -365,15 +365,15 @@ namespace vc_cli
               string detailMessage)
               : base(detailMessage)
             {
-                bool flag = false;
+                bool stored = false;
                 try
                 {
                     this.error = error;
-                    flag = true;
+                    stored = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!stored)
                         base.Dispose(true);
                 }
             }
@@ -444,15 +444,15 @@ namespace vc_cli
             public StatusLogURIClientException(StatusLogURIClient.StatusLogURIError error, string detailMessage)
               : base(detailMessage)
             {
-                bool flag = false;
+                bool stored = false;
                 try
                 {
                     this.error = error;
-                    flag = true;
+                    stored = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!stored)
                         base.Dispose(true);
                 }
             }
