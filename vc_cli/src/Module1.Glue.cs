@@ -281,10 +281,10 @@ namespace vc_cli
             Logger.getInstance().debug("VCContactChangedListener::onContactPresenceChange()", new object[]
             {
             });
-            vc_cli.Contact contact2 = ToContact(contact);
+            vc_cli.Contact managedContact = ToContact(contact);
             try
             {
-                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactPresenceChange(contact2);
+                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactPresenceChange(managedContact);
             }
             catch (Exception ex)
             {
@@ -300,10 +300,10 @@ namespace vc_cli
             {
                 reason
             });
-            vc_cli.Contact contact2 = ToContact(contact);
+            vc_cli.Contact managedContact = ToContact(contact);
             try
             {
-                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactListChange(contact2, (vc_cli.ContactChangedListener.Reason)reason);
+                GetContactChangedListener((ContactChangedListenerRoot*)(unchecked((void*)((long)self + 4L)))).onContactListChange(managedContact, (vc_cli.ContactChangedListener.Reason)reason);
             }
             catch (Exception ex)
             {
@@ -360,10 +360,10 @@ namespace vc_cli
             Logger.getInstance().debug("LogUploadClientCallback::onError()", new object[]
             {
             });
-            LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
-            if (GetLogUploadCallback(ptr) != null)
+            LogUploadCallbackRoot* root = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
+            if (GetLogUploadCallback(root) != null)
             {
-                ResolveLogUploadCallback(ptr).onError(new vc_cli.LogUploadClient.LogUploadClientException((vc_cli.LogUploadClient.LogUploadError)(*(int*)((byte*)error + 520)), new string((char*)error)));
+                ResolveLogUploadCallback(root).onError(new vc_cli.LogUploadClient.LogUploadClientException((vc_cli.LogUploadClient.LogUploadError)(*(int*)((byte*)error + 520)), new string((char*)error)));
             }
         }
         /// <summary>
@@ -375,10 +375,10 @@ namespace vc_cli
             Logger.getInstance().debug("VCConferenceListener::onRinging()", new object[]
             {
             });
-            vc_cli.Contact contact2 = ToContact(contact);
+            vc_cli.Contact managedContact = ToContact(contact);
             try
             {
-                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRinging(contact2, isPrivate);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRinging(managedContact, isPrivate);
             }
             catch (Exception ex)
             {
@@ -395,10 +395,10 @@ namespace vc_cli
             Logger.getInstance().debug("VCConferenceListener::onAccepted()", new object[]
             {
             });
-            vc_cli.Contact contact2 = ToContact(contact);
+            vc_cli.Contact managedContact = ToContact(contact);
             try
             {
-                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAccepted(contact2);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onAccepted(managedContact);
             }
             catch (Exception ex)
             {
@@ -415,10 +415,10 @@ namespace vc_cli
             Logger.getInstance().debug("VCConferenceListener::onRejected()", new object[]
             {
             });
-            vc_cli.Contact contact2 = ToContact(contact);
+            vc_cli.Contact managedContact = ToContact(contact);
             try
             {
-                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRejected(contact2);
+                GetConferenceListener((ConferenceListenerRoot*)(unchecked((void*)((long)self + 4L)))).onRejected(managedContact);
             }
             catch (Exception ex)
             {

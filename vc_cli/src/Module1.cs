@@ -338,16 +338,16 @@ internal partial class Module1
         });
         // The native window handle is wrapped as an IntPtr without being checked. A null handle
         // becomes IntPtr.Zero.
-        IntPtr windowHandle2 = new IntPtr(unchecked((void*)windowHandle));
-        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, windowHandle2);
+        IntPtr handle = new IntPtr(unchecked((void*)windowHandle));
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, handle);
     }
     internal unsafe static void OnRemoveShare(ConferenceShareStatusCallback* self, [MarshalAs(UnmanagedType.U1)] bool succeeded, HWND__* windowHandle)
     {
         Logger.getInstance().debug("ConferenceShareStatusCallback::onRemoveShare()", new object[]
         {
         });
-        IntPtr windowHandle2 = new IntPtr(unchecked((void*)windowHandle));
-        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, windowHandle2);
+        IntPtr handle = new IntPtr(unchecked((void*)windowHandle));
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, handle);
     }
     /// <summary>
     /// This overload carries a device path instead of a window handle. The two overloads differ
@@ -359,16 +359,16 @@ internal partial class Module1
         {
         });
         // Copies up to the first null character. A null pointer gives an empty string.
-        string devicePath2 = new string(devicePath);
-        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, devicePath2);
+        string path = new string(devicePath);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onAddShare(succeeded, path);
     }
     internal unsafe static void OnRemoveShare(ConferenceShareStatusCallback* self, [MarshalAs(UnmanagedType.U1)] bool succeeded, char* devicePath)
     {
         Logger.getInstance().debug("ConferenceShareStatusCallback::onRemoveShare()", new object[]
         {
         });
-        string devicePath2 = new string(devicePath);
-        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, devicePath2);
+        string path = new string(devicePath);
+        GetShareStatusCallback((ShareStatusCallbackRoot*)(unchecked((void*)((long)self + 4L)))).onRemoveShare(succeeded, path);
     }
     /// <summary>
     /// Allocates a normal GCHandle with no target yet and stores it in the root's first 4 bytes.
@@ -506,10 +506,10 @@ internal partial class Module1
         {
         });
         // The managed root sits 4 bytes past the start of the native callback object.
-        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
-        if (GetLogUploadCallback(ptr) != null)
+        LogUploadCallbackRoot* root = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
+        if (GetLogUploadCallback(root) != null)
         {
-            ResolveLogUploadCallback(ptr).onCanceled();
+            ResolveLogUploadCallback(root).onCanceled();
         }
     }
     internal unsafe static void OnLogUploadFinished(LogUploadClientCallback* self)
@@ -517,10 +517,10 @@ internal partial class Module1
         Logger.getInstance().debug("LogUploadClientCallback::onFinished()", new object[]
         {
         });
-        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
-        if (GetLogUploadCallback(ptr) != null)
+        LogUploadCallbackRoot* root = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
+        if (GetLogUploadCallback(root) != null)
         {
-            ResolveLogUploadCallback(ptr).onFinished();
+            ResolveLogUploadCallback(root).onFinished();
         }
     }
     /// <summary>
@@ -531,10 +531,10 @@ internal partial class Module1
         Logger.getInstance().debug("LogUploadClientCallback::onProgress()", new object[]
         {
         });
-        LogUploadCallbackRoot* ptr = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
-        if (GetLogUploadCallback(ptr) != null)
+        LogUploadCallbackRoot* root = (LogUploadCallbackRoot*)unchecked((void*)((long)self + 4L));
+        if (GetLogUploadCallback(root) != null)
         {
-            ResolveLogUploadCallback(ptr).onProgress(progress, total);
+            ResolveLogUploadCallback(root).onProgress(progress, total);
         }
     }
     /// <summary>
@@ -881,10 +881,10 @@ internal partial class Module1
         });
         // The message is copied before the try, so a null pointer becomes an empty string. A fault
         // while reading it is not reported through onError.
-        string message2 = new string(message);
+        string logoutMessage = new string(message);
         try
         {
-            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogout(message2);
+            GetSessionListener((SessionListenerRoot*)(unchecked((void*)((long)self + 4L)))).onLogout(logoutMessage);
         }
         catch (Exception ex)
         {
