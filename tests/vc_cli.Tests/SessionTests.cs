@@ -162,7 +162,7 @@ namespace vc_cli.Tests
             session.addMessageHandler(events);
             session.addContactChangedListener(events);
             MessageHandlerLink messageLink = new MessageHandlerLink();
-            messageLink.m_VCMessageHandler = vc_cli.Module1.vcc_createLocalMessage(events);
+            messageLink.m_VCMessageHandler = vc_cli.Module1.vcc_createMessageHandler(events);
             messageLink.Dispose();
             messageLink.Dispose();
             ConferenceListenerLink conferenceLink = new ConferenceListenerLink();

@@ -129,7 +129,7 @@ namespace vc_cli
             SetContactChangedListener(InitContactChangedListenerRoot(&self->root), target);
             return self;
         }
-        internal unsafe static LocalMessageHandler* vcc_createLocalMessage(vc_cli.MessageHandler target)
+        internal unsafe static LocalMessageHandler* vcc_createMessageHandler(vc_cli.MessageHandler target)
         {
             LocalMessageHandler* self = (LocalMessageHandler*)@new(8);
             SetMessageHandler(InitMessageHandlerRoot(&self->root), target);
@@ -181,7 +181,7 @@ namespace vc_cli
             vc.Conference.removeListener(self);
             DestroyConferenceListener(self);
         }
-        internal unsafe static void vcc_deleteLocalMessage(LocalMessageHandler* self)
+        internal unsafe static void vcc_deleteMessageHandler(LocalMessageHandler* self)
         {
             vc.Session.removeMessageHandler(self);
             DestroyMessageHandler(self);

@@ -38,7 +38,7 @@ namespace vc_cli
 	        // Detach happens before delete, so nothing native still refers to the freed handler.
 	        LocalMessageHandler* temp = m_VCMessageHandler;
 	        if (null != temp ) {
-		        vc_cli.Module1.vcc_deleteLocalMessage(temp);
+		        vc_cli.Module1.vcc_deleteMessageHandler(temp);
 		        vc_cli.Module1.delete(temp);
                 m_VCMessageHandler = null;
 	        }

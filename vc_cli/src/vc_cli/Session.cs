@@ -328,7 +328,7 @@ namespace vc_cli
         {
             if (m_messageHandlerLinkMap.ContainsKey(messageHandler)) return;
             MessageHandlerLink link = new MessageHandlerLink();
-            link.m_VCMessageHandler = Module1.vcc_createLocalMessage(messageHandler);
+            link.m_VCMessageHandler = Module1.vcc_createMessageHandler(messageHandler);
             m_messageHandlerLinkMap.Add(messageHandler, link);
             fixed (char* protocol = messageHandler.getProtocol() ?? "")
             {
