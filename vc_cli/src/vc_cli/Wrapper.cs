@@ -590,7 +590,7 @@ namespace vc_cli
     {
         string getProtocol();
 
-        void onMessage(string from, Message Message);
+        void onMessage(string from, Message message);
     }
 }
 
