@@ -108,7 +108,7 @@ namespace vc_cli
         /// <summary>
         /// Detaches and frees the native listener once; the native recorder belongs to the conference.
         /// </summary>
-        unsafe private void ReleaseUnManageResources()
+        unsafe private void ReleaseUnmanagedResources()
         {
             RecordListenerImpl* temp = m_recorderListener;
             if (null != temp)
@@ -151,7 +151,7 @@ namespace vc_cli
         #region IDisposable_pattern
         private void ReleaseManagedResources()
         {
-            ReleaseUnManageResources();
+            ReleaseUnmanagedResources();
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
@@ -161,11 +161,11 @@ namespace vc_cli
             // alike.
             if (disposing)
             {
-                ReleaseUnManageResources();
+                ReleaseUnmanagedResources();
             }
             else
             {
-                ReleaseUnManageResources();
+                ReleaseUnmanagedResources();
             }
         }
         public void Dispose()
