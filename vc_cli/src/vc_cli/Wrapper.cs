@@ -55,7 +55,7 @@ namespace vc_cli
             public InformationURIClientException(InformationURIClient.InformationURIError error, string detailMessage)
               : base(detailMessage)
             {
-                // stored turns true only once the error code is stored. If the try block does not
+                // stored turns true only once the error code is in place. If the try block does not
                 // finish, the finally calls base.Dispose(true) before the exception leaves the
                 // constructor.
                 bool stored = false;
