@@ -26,7 +26,7 @@ namespace RES
         /// <summary>
         /// Returns the session id that the service sets as a cookie.
         /// </summary>
-        public string MailAddress(string tenantId, string mailaddress, string password)
+        public string LoginMailAddress(string tenantId, string mailaddress, string password)
         {
             return login(tenantId, "mailaddress", mailaddress, password);
         }
@@ -39,7 +39,7 @@ namespace RES
         /// <summary>
         /// Returns the authorization code from the redirect of the authorize request.
         /// </summary>
-        public string OAuthProviderAuhtorize(string sessionId)
+        public string OAuthProviderAuthorize(string sessionId)
         {
             IHttpClient http = new HttpClient();
             http.CreateRequest(client.Endpoint + "/oauth/authorize", "GET", null,
@@ -64,8 +64,8 @@ namespace RES
         /// </summary>
         public LoginInfo LoginInfo(string mailAddress, string password)
         {
-            string sessionId = MailAddress(null, mailAddress, password);
-            string token = OAuthProviderToken(OAuthProviderAuhtorize(sessionId));
+            string sessionId = LoginMailAddress(null, mailAddress, password);
+            string token = OAuthProviderToken(OAuthProviderAuthorize(sessionId));
             LoginInfo info = GetJSON<LoginInfo>(client.ConsoleUri + "/api/login_info", token, proxy);
             info.session_id = sessionId;
             info.access_token = token;

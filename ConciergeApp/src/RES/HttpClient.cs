@@ -32,9 +32,9 @@ namespace RES
             }
             else if (contentType == Util.JSONContentType)
             {
-                var obj = new Dictionary<string, string>();
-                if (param != null) param.ForEach(p => obj[p[0]] = p[1]);
-                body = Encoding.UTF8.GetBytes(Util.ToJSON(obj));
+                var fields = new Dictionary<string, string>();
+                if (param != null) param.ForEach(p => fields[p[0]] = p[1]);
+                body = Encoding.UTF8.GetBytes(Util.ToJSON(fields));
             }
             else
             {

@@ -10,9 +10,9 @@ namespace RES
         /// <summary>
         /// Each login form takes a tenant id with credentials and returns a string result.
         /// </summary>
-        string MailAddress(string tenantId, string mailaddress, string password);
+        string LoginMailAddress(string tenantId, string mailaddress, string password);
         string LoginUserId(string tenantId, string userId, string password);
-        string OAuthProviderAuhtorize(string sessionId);
+        string OAuthProviderAuthorize(string sessionId);
         string OAuthProviderToken(string code);
         LoginInfo LoginInfo(string mailAddress, string password);
         /// <summary>

@@ -9,7 +9,7 @@ namespace RES
         /// Each step returns a string, which is the usual input for the next call.
         /// </summary>
         string AuthAuthorize();
-        string IdPAuhtorize(string url, string sessionId);
+        string IdPAuthorize(string url, string sessionId);
         string AuthorizeCallback(string url);
     }
 }

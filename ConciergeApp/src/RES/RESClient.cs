@@ -82,7 +82,7 @@ namespace RES
             UpdateInfo = GetJSON<UpdateInfo>(aut.ConsoleUri + "/api/update_info", token, proxy);
 
             string url = vcAuthClient.AuthAuthorize();
-            url = vcAuthClient.IdPAuhtorize(url, info.session_id);
+            url = vcAuthClient.IdPAuthorize(url, info.session_id);
             VCToken = RequestToken(csp, vcAuthClient.AuthorizeCallback(url), proxy);
             LoginInfo = info;
             if (log.IsInfoEnabled) log.Info("LoginAsConcierge succeeded");

@@ -41,7 +41,7 @@ namespace RES
         /// Opens the identity provider's URL with the sign-in session; returns the service's
         /// callback URL.
         /// </summary>
-        public string IdPAuhtorize(string url, string sessionId)
+        public string IdPAuthorize(string url, string sessionId)
         {
             IHttpClient http = new HttpClient();
             http.CreateRequest(url, "GET", null, null, proxy);
