@@ -80,17 +80,17 @@ namespace ConciergeApp.Utility
 
             ResourceSaver saver = new ResourceSaver();
 
-            string myUri = saver.limitNameLength(this.appContext.ContactManager.SelfContact.DisplayName, NAME_MAX_LENGTH);
-            string otherUri = saver.limitNameLength(this.appContext.CurrentRequest.UserName, NAME_MAX_LENGTH);
+            string selfName = saver.limitNameLength(this.appContext.ContactManager.SelfContact.DisplayName, NAME_MAX_LENGTH);
+            string otherName = saver.limitNameLength(this.appContext.CurrentRequest.UserName, NAME_MAX_LENGTH);
 
             if (log.IsInfoEnabled)
             {
-                log.InfoFormat("concierge begin to record between {0} and {1} at {2}", myUri, otherUri, startTime);
+                log.InfoFormat("concierge begin to record between {0} and {1} at {2}", selfName, otherName, startTime);
             }
            
             // startTime must be non-null; .Value throws InvalidOperationException otherwise.
             // Example: "Alice_Bob_202401021530".
-            this.fileName = string.Format("{0}_{1}_{2}", myUri, otherUri, startTime.Value.ToString("yyyyMMddHHmm"));
+            this.fileName = string.Format("{0}_{1}_{2}", selfName, otherName, startTime.Value.ToString("yyyyMMddHHmm"));
             // Seconds resolution keeps two recordings started in different seconds from sharing a
             // temp file.
             this.tmpFileName = "tmp_"+ DateTime.Now.ToString("yyyyMMddHHmmss")+ext;
@@ -320,8 +320,7 @@ namespace ConciergeApp.Utility
                 recordingCompletedMessage = e.Message;
             }
 
-            SDKRecordingCompletedEvent rce = new SDKRecordingCompletedEvent(recordingCompletedMessage);
-            appContext.triggerEvent(rce  );
+            appContext.triggerEvent(new SDKRecordingCompletedEvent(recordingCompletedMessage));
         }
 
         public void onRecordingError(RecorderException error)
@@ -383,8 +382,7 @@ namespace ConciergeApp.Utility
             // Always reset so the next start is accepted after any reported error.
             recordingState = RecordingState.None;
 
-            SDKRecorderExceptionEvent rece = new SDKRecorderExceptionEvent(message);
-            appContext.triggerEvent(rece);
+            appContext.triggerEvent(new SDKRecorderExceptionEvent(message));
         }
 
         public void onRecordingVideoFrameChanged(EncodingAttribute.Size frameSize, VideoSourceType videoSourceType, bool frameMismatch)
