@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Threading;
 using log4net;
 using RES.Models;
 using vc_cli;
@@ -206,16 +205,16 @@ namespace ConciergeApp.Utility
                 // With the available-only flag, this type keeps concierges that are in a
                 // conference rather than those that are available.
                 case ViewContactListType.ConciergeChat:
-                    List<IContact> consierChatList = null;
+                    List<IContact> conciergeChatList = null;
                     if (isShowOnlyAvailable)
                     {
-                        consierChatList = newViewContactList.Where(contact => contact.getPresenceType() == vc_cli.Session.PresenceStateType.PRESENCE_CONFERENCING && contact.getAppType() == AppType.Concierge).ToList();
+                        conciergeChatList = newViewContactList.Where(contact => contact.getPresenceType() == vc_cli.Session.PresenceStateType.PRESENCE_CONFERENCING && contact.getAppType() == AppType.Concierge).ToList();
                     }
                     else
                     {
-                        consierChatList = newViewContactList.Where(contact => contact.getAppType() == AppType.Concierge).ToList();
+                        conciergeChatList = newViewContactList.Where(contact => contact.getAppType() == AppType.Concierge).ToList();
                     }
-                    newViewContactList = new ObservableCollection<IContact>(consierChatList);
+                    newViewContactList = new ObservableCollection<IContact>(conciergeChatList);
                     break;
 
                 case ViewContactListType.History:
@@ -228,8 +227,7 @@ namespace ConciergeApp.Utility
                     }
                     return;
             }
-            Dispatcher dispatcher = Application.Current.Dispatcher;
-            dispatcher.BeginInvoke((Action)(() =>
+            Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
                 refreshViewContactList(newViewContactList);
             }));
@@ -320,15 +318,15 @@ namespace ConciergeApp.Utility
         /// </summary>
         private void changePresenceBySkillWhetherPresenceSkill(string skill)
         {
-            IEnumerable<vc_cli.Session.PresenceStateType> pScore = contactList.Where(contact => contact.hasSkill(skill)).Select(contact => contact.getPresenceType());
+            IEnumerable<vc_cli.Session.PresenceStateType> holderPresences = contactList.Where(contact => contact.hasSkill(skill)).Select(contact => contact.getPresenceType());
 
-            if (pScore.Any(presence => presence == vc_cli.Session.PresenceStateType.PRESENCE_AVAILABLE))
+            if (holderPresences.Any(presence => presence == vc_cli.Session.PresenceStateType.PRESENCE_AVAILABLE))
             {
                 presenceBySkill.Add(skill, vc_cli.Session.PresenceStateType.PRESENCE_AVAILABLE);
                 return;
             }
 
-            if (pScore.Any(presence => presence == vc_cli.Session.PresenceStateType.PRESENCE_CONFERENCING))
+            if (holderPresences.Any(presence => presence == vc_cli.Session.PresenceStateType.PRESENCE_CONFERENCING))
             {
                 presenceBySkill.Add(skill, vc_cli.Session.PresenceStateType.PRESENCE_CONFERENCING);
                 return;
@@ -376,13 +374,13 @@ namespace ConciergeApp.Utility
                 
                 // A fresh wrapper reads its name from the call contact, so the cloud name and role
                 // are applied again below.
-                IContact cont = new ContactWrapper(vcContact);
+                IContact changedContact = new ContactWrapper(vcContact);
 
-                changeContactList(cont);
+                changeContactList(changedContact);
 
-                var contactsFromCloud = contactSetFromCloud[cont.getCid()];
-                cont.DisplayName = contactsFromCloud.name;
-                cont.Role = contactsFromCloud.role;
+                var cloudContact = contactSetFromCloud[changedContact.getCid()];
+                changedContact.DisplayName = cloudContact.name;
+                changedContact.Role = cloudContact.role;
 
                 // The view is rebuilt before the skill presence and before listeners run, so a
                 // handler reading PresenceBySkill sees the new values.
@@ -390,7 +388,7 @@ namespace ConciergeApp.Utility
 
                 mergePresenceAndSkill();
 
-                ContactPresenceChangeEventExecutor(this, cont);
+                ContactPresenceChangeEventExecutor(this, changedContact);
             }
 
         }
