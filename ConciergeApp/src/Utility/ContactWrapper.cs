@@ -163,8 +163,7 @@ namespace ConciergeApp.Utility
             List<ISkill> list = new List<ISkill>();
             if (extendedStatus.ContainsKey("mip_ability"))
             {
-                List<string> skillCodeList = extendedStatus["mip_ability"].Split(',').ToList();
-                foreach (string skillCode in skillCodeList)
+                foreach (string skillCode in extendedStatus["mip_ability"].Split(','))
                 {
                     if (!String.IsNullOrEmpty(skillCode))
                     {
