@@ -32,20 +32,16 @@ namespace ConciergeApp.Utility
                 return targetText;
             }
 
-            int startIndex = limitLength;
-            int removeLength = displayTextLength - limitLength;
-
-            return targetText.Remove(startIndex, removeLength);
+            return targetText.Remove(limitLength, displayTextLength - limitLength);
         }
 
         public void saveFile(string saveDirectoryFullPath, string fileName, string tempFileFullPath)
         {
 
-            char[] invalidFileChars = Path.GetInvalidFileNameChars();
-            foreach (char inChar in invalidFileChars)
+            foreach (char invalidChar in Path.GetInvalidFileNameChars())
             {
 
-                fileName = fileName.Replace(inChar, CONVERT_INVALID_CHAR);
+                fileName = fileName.Replace(invalidChar, CONVERT_INVALID_CHAR);
             }
 
 
@@ -75,8 +71,8 @@ namespace ConciergeApp.Utility
             string basename = Path.GetFileNameWithoutExtension(fileName);
 
 
-            string fileExistPath = Path.Combine(dirName, fileName);
-            if (File.Exists(fileExistPath))
+            string candidatePath = Path.Combine(dirName, fileName);
+            if (File.Exists(candidatePath))
             {
                 // A name that already ended in " (n)" loses that suffix too before renumbering.
                 basename = FILE_TAIL_BRACKETS.Replace(basename, ""); // remove existing bracket and number
@@ -88,7 +84,7 @@ namespace ConciergeApp.Utility
             }
             else
             {
-                return fileExistPath;
+                return candidatePath;
             }
         }
     }
