@@ -113,17 +113,17 @@ namespace ConciergeApp.Utility
 
             if (timersWithKey.ContainsKey(type))
             {
-                Dictionary<String, DispatcherTimer> dic = timersWithKey[type];
-                if (dic != null)
+                Dictionary<String, DispatcherTimer> keyedTimers = timersWithKey[type];
+                if (keyedTimers != null)
                 {
-                    // Iterates over a copy because entries are removed from dic inside the loop.
-                    Dictionary<String, DispatcherTimer> dicWork = new Dictionary<String, DispatcherTimer>(dic);
-                    foreach (KeyValuePair<String, DispatcherTimer> timer in dicWork)
+                    // Iterates over a copy because entries are removed from keyedTimers inside the loop.
+                    Dictionary<String, DispatcherTimer> keyedTimersCopy = new Dictionary<String, DispatcherTimer>(keyedTimers);
+                    foreach (KeyValuePair<String, DispatcherTimer> timer in keyedTimersCopy)
                     {
                         if (key == timer.Key)
                         {
                             timer.Value.Stop();
-                            dic.Remove(timer.Key);
+                            keyedTimers.Remove(timer.Key);
                         }
                     }
                 }
@@ -150,10 +150,10 @@ namespace ConciergeApp.Utility
 
             if (timersWithKey.ContainsKey(type))
             {
-                Dictionary<String, DispatcherTimer> dic = timersWithKey[type];
-                if (dic != null)
+                Dictionary<String, DispatcherTimer> keyedTimers = timersWithKey[type];
+                if (keyedTimers != null)
                 {
-                    foreach (KeyValuePair<String, DispatcherTimer> timer in dic)
+                    foreach (KeyValuePair<String, DispatcherTimer> timer in keyedTimers)
                     {
                         timer.Value.Stop();
                     }
