@@ -62,10 +62,10 @@ namespace RESService
             this.data = data;
             if (port == 0)
             {
-                var l = new TcpListener(IPAddress.Loopback, 0);
-                l.Start();
-                port = ((IPEndPoint)l.LocalEndpoint).Port;
-                l.Stop();
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
             }
             BaseUri = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(BaseUri);
@@ -134,21 +134,21 @@ namespace RESService
                     redirect(res, BaseUri + "aut/oauth/authorize?response_type=code&client_id=csp&redirect_uri=" + Uri.EscapeDataString(BaseUri + "csp/oauth/callback"), null, inner);
                     break;
                 case "csp/oauth/callback":
-                    Grant p, g = take(q["code"]);
-                    if (g == null || g.client_id != "csp" || q["state"] == null || !pending.TryGetValue(q["state"], out p)) { write(res, 400, new { error = "invalid_request" }); break; }
+                    Grant waiting, grant = take(q["code"]);
+                    if (grant == null || grant.client_id != "csp" || q["state"] == null || !pending.TryGetValue(q["state"], out waiting)) { write(res, 400, new { error = "invalid_request" }); break; }
                     pending.Remove(q["state"]);
-                    redirect(res, p.redirect_uri, issue(g.account, p.client_id, p.redirect_uri), pendingState[q["state"]]);
+                    redirect(res, waiting.redirect_uri, issue(grant.account, waiting.client_id, waiting.redirect_uri), pendingState[q["state"]]);
                     break;
                 case "aut/oauth/token":
                 case "csp/oauth/token":
                     string clientId = get(form, "client_id");
                     if (auth.StartsWith("Basic ")) clientId = Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(':')[0];
-                    g = take(get(form, "code"));
-                    if (g == null || g.client_id != clientId || g.redirect_uri != get(form, "redirect_uri")) { write(res, 400, new { error = "invalid_grant" }); break; }
+                    grant = take(get(form, "code"));
+                    if (grant == null || grant.client_id != clientId || grant.redirect_uri != get(form, "redirect_uri")) { write(res, 400, new { error = "invalid_grant" }); break; }
                     // The video-conference token is the account's udc_id, the cid that the SDK
                     // stand-in logs in for a token.
-                    string token = path.StartsWith("csp/") ? g.account.udc_id : newId();
-                    if (!path.StartsWith("csp/")) tokens[token] = g.account;
+                    string token = path.StartsWith("csp/") ? grant.account.udc_id : newId();
+                    if (!path.StartsWith("csp/")) tokens[token] = grant.account;
                     write(res, 200, new { access_token = token });
                     break;
                 case "console/api/login_info":
@@ -183,10 +183,10 @@ namespace RESService
         /// <summary>A code is good for one use.</summary>
         private Grant take(string code)
         {
-            Grant g;
-            if (code == null || !codes.TryGetValue(code, out g)) return null;
+            Grant grant;
+            if (code == null || !codes.TryGetValue(code, out grant)) return null;
             codes.Remove(code);
-            return g;
+            return grant;
         }
 
         private static void redirect(HttpListenerResponse res, string uri, string code, string state)
