@@ -64,7 +64,7 @@ namespace ConciergeApp
 			case ProxyType.UseIeSetting:
 				var systemProxy = WebRequest.GetSystemWebProxy();
 				// A bypassed destination leaves proxySetting null, so the connection goes direct.
-				if (systemProxy.IsBypassed(destination) == false)
+				if (!systemProxy.IsBypassed(destination))
 				{
 					var ieProxy = new CIEProxySetting();
 					ieProxy.InitializeIEProxySetting(destination);
@@ -107,7 +107,7 @@ namespace ConciergeApp
 
 			if (log.IsInfoEnabled)
 			{
-				if (proxySetting.isEnabled() == true)
+				if (proxySetting.isEnabled())
 				{
 					log.InfoFormat("Using proxy: {0}:{1} {2} auth", 
 						proxySetting.getHost(), 
@@ -160,7 +160,7 @@ namespace ConciergeApp
 			get
 			{
 				int val;
-				if (int.TryParse(PortString, out val) == false)
+				if (!int.TryParse(PortString, out val))
 				{
 					if (log.IsWarnEnabled)
 					{

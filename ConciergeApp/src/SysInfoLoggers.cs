@@ -131,7 +131,7 @@ namespace ConciergeApp
 				StringBuilder cname = new StringBuilder(100);
 				// The API return value is not checked; on failure the buffer stays empty and an
 				// empty name is logged.
-				GetGeoInfo(country, GEO_FRIENDLYNAME, cname, cname.Capacity, (int)langid);
+				GetGeoInfo(country, GEO_FRIENDLYNAME, cname, cname.Capacity, langid);
 				//値を格納
 				value = cname.ToString().Trim();
 			}

@@ -491,7 +491,7 @@ namespace ConciergeApp.States
         {
             HttpProxySetting proxy = httpProxySetting;
             // Throws if update runs before SDKAuthSuccess has set httpProxySetting.
-            var updater = new AppUpdater.Updater("jp.co.ralvirix.res.concierge", (IUpdater)this, proxy.isEnabled(), proxy.isAuthenticationEnabled(),
+            var updater = new AppUpdater.Updater("jp.co.ralvirix.res.concierge", this, proxy.isEnabled(), proxy.isAuthenticationEnabled(),
                 proxy.getHost(), proxy.getPassword(), proxy.getPort(), proxy.getUsername());
             updater.update(update_uri);
         }
