@@ -399,7 +399,7 @@ namespace ConciergeApp
             if (log.IsDebugEnabled) log.DebugFormat("onKeyNotice({0}, {1})", code, count);
         }
 
-        public void onParticipantClicked(string cid, MediaType media_type, ButtonId buttonId, uint count)
+        public void onParticipantClicked(string cid, MediaType mediaType, ButtonId buttonId, uint count)
         {
             if (log.IsDebugEnabled) log.DebugFormat("onParticipantClicked({0})", cid);
         }

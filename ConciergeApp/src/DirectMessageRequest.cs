@@ -25,8 +25,8 @@ namespace ConciergeApp {
 			if(requestType == "appoint") {
 				// Only the "appoint" type checks that the guest is in the contact list, and a
 				// missing relation throws; "skill" instead requires a non-null Skill.
-				var c = appContext.ContactManager.ContactList.FirstOrDefault(x => (x.getCid() == UserCid));
-				if(c == null) {
+				var listedContact = appContext.ContactManager.ContactList.FirstOrDefault(x => (x.getCid() == UserCid));
+				if(listedContact == null) {
 					if(log.IsWarnEnabled) {
 						log.WarnFormat("not contact-relation app requested to this app, contactId={0}", UserCid);
 					}

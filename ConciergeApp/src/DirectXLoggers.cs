@@ -22,7 +22,7 @@ namespace ConciergeApp
 			string command = "dxdiag";
 
 			// 出力ファイルのパス
-			string m_filePath = Environment.GetEnvironmentVariable(Properties.Settings.Default.LocalUserAppDataPathWithoutVersion) + "\\DxDiag.log";
+			string filePath = Environment.GetEnvironmentVariable(Properties.Settings.Default.LocalUserAppDataPathWithoutVersion) + "\\DxDiag.log";
 
 			// ProcessStartInfo
 			ProcessStartInfo startInfo = new ProcessStartInfo()
@@ -31,7 +31,7 @@ namespace ConciergeApp
 				CreateNoWindow = true,
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
-				Arguments = "/t \"" + m_filePath + "\""
+				Arguments = "/t \"" + filePath + "\""
 			};
 
 			// The process is started without waiting; dxdiag writes its report to the file on its

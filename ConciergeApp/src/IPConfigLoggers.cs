@@ -14,7 +14,7 @@ namespace ConciergeApp
 		private log4net.ILog ipConfigBiz;
 		private string m_wire = string.Empty;
 		private string m_proxy = string.Empty;
-		private string m_proxy_infor = string.Empty;
+		private string m_proxy_info = string.Empty;
 		private string m_ipv4Address = string.Empty;
 		private string m_ipv6Address = string.Empty;
 		private string m_dhcp_enable = string.Empty;
@@ -56,7 +56,7 @@ namespace ConciergeApp
 					// before each run or values pile up.
 					m_wire = string.Empty;
 					m_proxy = string.Empty;
-					m_proxy_infor = string.Empty;
+					m_proxy_info = string.Empty;
 					m_ipv4Address = string.Empty;
 					m_ipv6Address = string.Empty;
 					m_dhcp_enable = string.Empty;
@@ -73,7 +73,7 @@ namespace ConciergeApp
 					writeLog(timing);
 					writeLog("Ethernet or wireless:" + m_wire);
 					writeLog("Proxy Setting:" + m_proxy);
-					writeLog("Proxy Information:" + m_proxy_infor);
+					writeLog("Proxy Information:" + m_proxy_info);
 					writeLog("IPv4 Address:" + m_ipv4Address);
 					writeLog("IPv6 Address:" + m_ipv6Address);
 					writeLog("DHCP Enable:" + m_dhcp_enable);
@@ -99,7 +99,7 @@ namespace ConciergeApp
 			if(Properties.Settings.Default.ProxyType == ProxyType.Manual)
 			{
 				m_proxy = ("manual");
-				m_proxy_infor = Properties.Settings.Default.ProxyHost + "/" + Properties.Settings.Default.ProxyPort.ToString();
+				m_proxy_info = Properties.Settings.Default.ProxyHost + "/" + Properties.Settings.Default.ProxyPort.ToString();
 			}
 			else
 			{
@@ -123,36 +123,36 @@ namespace ConciergeApp
 				if(isEthernet)
 				{
 					m_wire = "wired";
-					IPInterfaceProperties net_property = networkInterface.GetIPProperties();
+					IPInterfaceProperties ipProperties = networkInterface.GetIPProperties();
 					
 					//IPアドレスが割り振られていない場合
-					if(net_property.UnicastAddresses.Count <= 0)
+					if(ipProperties.UnicastAddresses.Count <= 0)
 					{
 						// An adapter with no addresses ends the search here, leaving only the
 						// wired/wireless kind recorded.
 						break;
 					}
-					UnicastIPAddressInformationCollection cAddress = net_property.UnicastAddresses;
+					UnicastIPAddressInformationCollection unicastAddresses = ipProperties.UnicastAddresses;
 
 					//IPアドレスの取得
-					foreach(UnicastIPAddressInformation cAddr in cAddress)
+					foreach(UnicastIPAddressInformation unicastAddress in unicastAddresses)
 					{
 						//IPv4
-						if(cAddr.Address.AddressFamily == AddressFamily.InterNetwork)
+						if(unicastAddress.Address.AddressFamily == AddressFamily.InterNetwork)
 						{
 							// With several addresses of one family, the last one listed is the one
 							// kept.
-							m_ipv4Address = (cAddr.Address.ToString());
+							m_ipv4Address = (unicastAddress.Address.ToString());
 						}
 						//IPv6
-						if(cAddr.Address.AddressFamily == AddressFamily.InterNetworkV6)
+						if(unicastAddress.Address.AddressFamily == AddressFamily.InterNetworkV6)
 						{
-							m_ipv6Address = (cAddr.Address.ToString());
+							m_ipv6Address = (unicastAddress.Address.ToString());
 						}
 					}
 
 					//IPv4 Properties
-					IPv4InterfaceProperties ipv4Properties = net_property.GetIPv4Properties();
+					IPv4InterfaceProperties ipv4Properties = ipProperties.GetIPv4Properties();
 
 					//DHCPの情報。
 					if(ipv4Properties.IsDhcpEnabled)
@@ -165,7 +165,7 @@ namespace ConciergeApp
 					}
 
 					//DNS
-					foreach(IPAddress addr in net_property.DnsAddresses)
+					foreach(IPAddress addr in ipProperties.DnsAddresses)
 					{
 						// Each address starts on its own line, so the log shows the label and then
 						// one address per line.
@@ -173,13 +173,13 @@ namespace ConciergeApp
 					}
 
 					//DHCP
-					foreach(IPAddress addr in net_property.DhcpServerAddresses)
+					foreach(IPAddress addr in ipProperties.DhcpServerAddresses)
 					{
 						m_dhcp_address += "\r\n" + addr.ToString();
 					}
 					
 					//デフォルトゲートウェイアドレス
-					foreach(GatewayIPAddressInformation addr in net_property.GatewayAddresses)
+					foreach(GatewayIPAddressInformation addr in ipProperties.GatewayAddresses)
 					{
 						m_dg_address += "\r\n" + addr.Address.ToString();
 					}
@@ -189,32 +189,32 @@ namespace ConciergeApp
 				else if(isWireless)
 				{
 					m_wire = "wireless";
-					IPInterfaceProperties net_property = networkInterface.GetIPProperties();
+					IPInterfaceProperties ipProperties = networkInterface.GetIPProperties();
 					
 					//IPアドレスが割り振られていない場合
-					if(net_property.UnicastAddresses.Count <= 0)
+					if(ipProperties.UnicastAddresses.Count <= 0)
 					{
 						break;
 					}
-					UnicastIPAddressInformationCollection cAddress = net_property.UnicastAddresses;
+					UnicastIPAddressInformationCollection unicastAddresses = ipProperties.UnicastAddresses;
 
 					//IPアドレスの取得
-					foreach(UnicastIPAddressInformation cAddr in cAddress)
+					foreach(UnicastIPAddressInformation unicastAddress in unicastAddresses)
 					{
 						//IPv4
-						if(cAddr.Address.AddressFamily == AddressFamily.InterNetwork)
+						if(unicastAddress.Address.AddressFamily == AddressFamily.InterNetwork)
 						{
-							m_ipv4Address = (cAddr.Address.ToString());
+							m_ipv4Address = (unicastAddress.Address.ToString());
 						}
 						//IPv6
-						else if(cAddr.Address.AddressFamily == AddressFamily.InterNetworkV6)
+						else if(unicastAddress.Address.AddressFamily == AddressFamily.InterNetworkV6)
 						{
-							m_ipv6Address = (cAddr.Address.ToString());
+							m_ipv6Address = (unicastAddress.Address.ToString());
 						}
 					}
 
 					//IPv4 Properties
-					IPv4InterfaceProperties ipv4Properties = net_property.GetIPv4Properties();
+					IPv4InterfaceProperties ipv4Properties = ipProperties.GetIPv4Properties();
 
 					//DHCPの情報。
 					if(ipv4Properties.IsDhcpEnabled)
@@ -227,19 +227,19 @@ namespace ConciergeApp
 					}
 
 					//DNS
-					foreach(IPAddress addr in net_property.DnsAddresses)
+					foreach(IPAddress addr in ipProperties.DnsAddresses)
 					{
 						m_dns_address += "\r\n" + addr.ToString();
 					}
 
 					//DHCP
-					foreach(IPAddress addr in net_property.DhcpServerAddresses)
+					foreach(IPAddress addr in ipProperties.DhcpServerAddresses)
 					{
 						m_dhcp_address += "\r\n" + addr.ToString();
 					}
 					
 					//デフォルトゲートウェイアドレス
-					foreach(GatewayIPAddressInformation addr in net_property.GatewayAddresses)
+					foreach(GatewayIPAddressInformation addr in ipProperties.GatewayAddresses)
 					{
 						m_dg_address += "\r\n" + addr.Address.ToString();
 					}

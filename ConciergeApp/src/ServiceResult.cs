@@ -93,10 +93,10 @@ namespace ConciergeApp {
 						string row = sr.ReadLine();
 						// Rows with fewer than three fields throw and are logged and skipped. The
 						// last field is the skill; those between the times and it are the name.
-						var splitted = row.Split(',');
+						var fields = row.Split(',');
 
 						try {
-							history.Add(new ServiceResult(splitted[0], splitted[1], string.Join(",", splitted, 2, splitted.Length - 3), splitted[splitted.Length - 1]));
+							history.Add(new ServiceResult(fields[0], fields[1], string.Join(",", fields, 2, fields.Length - 3), fields[fields.Length - 1]));
 						}catch(System.Exception ex) {
 							if(log.IsWarnEnabled) {
 								log.WarnFormat("Service history {0} parse error. {1}", row, ex.Message);

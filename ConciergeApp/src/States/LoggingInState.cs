@@ -77,10 +77,10 @@ namespace ConciergeApp.States
 
             // Left null unless the proxy setting is Manual, so other proxy types pass no explicit
             // proxy to the client.
-            ProxySetting? ps = null;
+            ProxySetting? proxySetting = null;
             if (appContext.ProxySetting.Type == ProxyType.Manual)
             {
-                ps = new ProxySetting(appContext.ProxySetting.Host,
+                proxySetting = new ProxySetting(appContext.ProxySetting.Host,
                     appContext.ProxySetting.Port, appContext.ProxySetting.UserName, appContext.ProxySetting.Password);
             }
             appContext.RESClient = new RESClient(
@@ -100,7 +100,7 @@ namespace ConciergeApp.States
                     null,
                     string.Join(" ", settings.AuthScopes.Cast<string>()),
                     true),
-                ps);
+                proxySetting);
 
             appContext.InitSession();
             // Cleared so that no CID left over from the previous login is used before getCid()
@@ -232,11 +232,11 @@ namespace ConciergeApp.States
                     // update.
                     if (appContext.RESClient.UpdateInfo.GetUpdateType(appContext.AssemblyName.Version, DateTime.Now) == UpdateType.Need)
                     {
-                        var r = appContext.showPopupOKCancel(popupOwnerWindow,
+                        var answer = appContext.showPopupOKCancel(popupOwnerWindow,
                             Properties.Resources.MessageUpdateNotification,
                             Properties.Resources.LabelUpdateConfirm,
                             null, null, IconType.NoIcon);
-                        if (r == MessageBoxResult.OK)
+                        if (answer == MessageBoxResult.OK)
                         {
                             // Sending reports is turned back on before updating, whichever way the
                             // update is reached.
@@ -487,13 +487,13 @@ namespace ConciergeApp.States
             return new LogoutState(this);
         }
 
-        private void update(string update_uri)
+        private void update(string updateUri)
         {
             HttpProxySetting proxy = httpProxySetting;
             // Throws if update runs before SDKAuthSuccess has set httpProxySetting.
             var updater = new AppUpdater.Updater("jp.co.ralvirix.res.concierge", this, proxy.isEnabled(), proxy.isAuthenticationEnabled(),
                 proxy.getHost(), proxy.getPassword(), proxy.getPort(), proxy.getUsername());
-            updater.update(update_uri);
+            updater.update(updateUri);
         }
 
         public void exitApp()

@@ -96,13 +96,13 @@ namespace ConciergeApp.States
                 // A recording can finish after sign-out, so its error and the free-space check are
                 // still reported here, with the login window as owner.
                 case Event.EventType.SDKRecordingCompleted:
-                    SDKRecordingCompletedEvent sdkRecordig = e as SDKRecordingCompletedEvent;
+                    SDKRecordingCompletedEvent recordingCompletedEvent = e as SDKRecordingCompletedEvent;
 
                     isRecordingEnableNextTime = appContext.ConferenceRecorder.isRecordingEnableNextTime(settings.RecordSaveFolderPath);
 
-                    if (!string.IsNullOrEmpty(sdkRecordig.errorMessage))
+                    if (!string.IsNullOrEmpty(recordingCompletedEvent.errorMessage))
                     {
-                        eventErrorMessage = sdkRecordig.errorMessage;
+                        eventErrorMessage = recordingCompletedEvent.errorMessage;
                     }
                     appContext.ConferenceRecorder.removeListener();
                     break;

@@ -139,12 +139,12 @@ namespace ConciergeApp.States
                             if ((requestEvent.requestType != "join_invitation") &&
                                 (null == appContext.CurrentRequest.Skill))
                             {
-                                ConciergeApp.Utility.DirectMessage updateData =
+                                ConciergeApp.Utility.DirectMessage rejectMessage =
                                     ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, requestEvent.requestType, new SkillInfo(""), "response", "reject");
 
                                 try
                                 {
-                                    appContext.Session.sendMessage(appContext.CurrentRequest.UserCid, updateData);
+                                    appContext.Session.sendMessage(appContext.CurrentRequest.UserCid, rejectMessage);
                                 }
                                 catch (Exception ex)
                                 {

@@ -119,7 +119,7 @@ namespace ConciergeApp.States
                     // this state waits.
                     if (request.from != appContext.CurrentRequest.UserCid)
                     {
-                        ConciergeApp.Utility.DirectMessage updateData =
+                        ConciergeApp.Utility.DirectMessage cancelMessage =
                             ConciergeApp.Utility.DirectMessage.createResponse(appContext.ContactID, request.requestType, new ConciergeApp.SkillInfo(request.skill), "cancel", "");
 
                         try
@@ -129,7 +129,7 @@ namespace ConciergeApp.States
                                 log.InfoFormat("cancel message sent to contactId={0}", appContext.CurrentRequest.UserCid);
                             }
 
-                            appContext.Session.sendMessage(request.from, updateData);
+                            appContext.Session.sendMessage(request.from, cancelMessage);
                         }
                         catch (Exception ex)
                         {
@@ -153,11 +153,11 @@ namespace ConciergeApp.States
                     nextState = new InConferenceState(this);
                     break;
                 case Event.EventType.SDKInviteRejected:
-                    SDKInviteRejectedEvent invitedEvent = e as SDKInviteRejectedEvent;
+                    SDKInviteRejectedEvent rejectedEvent = e as SDKInviteRejectedEvent;
 
                     if (log.IsInfoEnabled)
                     {
-                        log.InfoFormat("contact={0} rejected invite", invitedEvent.contactId);
+                        log.InfoFormat("contact={0} rejected invite", rejectedEvent.contactId);
                     }
 
                     waitingResponseWindow.Close();
@@ -176,7 +176,7 @@ namespace ConciergeApp.States
                     IContact joinFromContact = appContext.ContactManager.ContactList.Find(c => c.getCid() == message.getString("from"));
 
                     //参加先のスキルが記載された拡張ステータス情報を入手する
-                    Dictionary<string, string> user_status = joinFromContact.getExtendedStatus();
+                    Dictionary<string, string> userStatus = joinFromContact.getExtendedStatus();
 
                     //実際に参加したい先のスキルを取得する
                     string skillForJoin;
@@ -184,16 +184,16 @@ namespace ConciergeApp.States
                     {
                         skillForJoin = message.getString("skill");
                     }
-                    else if (((null != user_status) && user_status.ContainsKey("mip_chat")) && user_status["mip_chat"] != "")
+                    else if (((null != userStatus) && userStatus.ContainsKey("mip_chat")) && userStatus["mip_chat"] != "")
                     {
                         //古いコンシェルジェとの相互接続のための処置
                         //コンシェルジェからはacceptメッセージにスキルを乗っけないことが相手がdummyか判断出来ないので
                         //dummyを当てはめるがチャット側には情報があるからチャットのものを使用する
                         if (log.IsInfoEnabled)
                         {
-                            log.InfoFormat("IM doesn't have skill so assigned from status. preparing to join skill conference, other contactId={0}, skill={1}", joinFromContact.getCid(), user_status["mip_chat"]);
+                            log.InfoFormat("IM doesn't have skill so assigned from status. preparing to join skill conference, other contactId={0}, skill={1}", joinFromContact.getCid(), userStatus["mip_chat"]);
                         }
-                        skillForJoin = user_status["mip_chat"];
+                        skillForJoin = userStatus["mip_chat"];
                     }
                     else
                     {
@@ -207,7 +207,7 @@ namespace ConciergeApp.States
                     appContext.CurrentRequest = new JoinRequest(joinFromContact.getCid(), skillForJoin, appContext, DateTime.Now);
 
                     //参加先情報を入手する
-                    if ((user_status == null) || (!user_status.ContainsKey("conf_id")) || user_status["conf_id"] == "")
+                    if ((userStatus == null) || (!userStatus.ContainsKey("conf_id")) || userStatus["conf_id"] == "")
                     {
                         if (log.IsInfoEnabled)
                         {
@@ -220,11 +220,11 @@ namespace ConciergeApp.States
                     {
                         if (log.IsInfoEnabled)
                         {
-                            log.InfoFormat("join to confId={0}", user_status["conf_id"]);
+                            log.InfoFormat("join to confId={0}", userStatus["conf_id"]);
                         }
                         try
                         {
-                            appContext.Conference.join(user_status["conf_id"]);
+                            appContext.Conference.join(userStatus["conf_id"]);
                             // The guest id is only stored when join did not throw; SDKJoinAccepted
                             // later reads it.
                             connectingGuestContactId = message.getString("guest");

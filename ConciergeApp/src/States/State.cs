@@ -125,12 +125,12 @@ namespace ConciergeApp.States
 
         protected void onContactPresenceChanged(Event e)
         {
-            var cpce = e as SDKContactPresenceChangedEvent;
+            var presenceEvent = e as SDKContactPresenceChangedEvent;
             // Throws if the event is not an SDKContactPresenceChangedEvent, because the cast
             // result is used unchecked.
-            if (cpce.presence == Session.PresenceStateType.AVAILABLE)
+            if (presenceEvent.presence == Session.PresenceStateType.AVAILABLE)
             {
-                if (cpce.appType == Utility.AppType.Guest &&
+                if (presenceEvent.appType == Utility.AppType.Guest &&
                     (appContext.CurrentPresenceType == Session.PresenceStateType.AVAILABLE || appContext.CurrentPresenceType == Session.PresenceStateType.AWAY))
                 {
                     // A guest coming online gets our presence while we are AVAILABLE or AWAY; a
@@ -139,7 +139,7 @@ namespace ConciergeApp.States
                 }
                 else
                 {
-                    if (cpce.appType == Utility.AppType.Concierge &&
+                    if (presenceEvent.appType == Utility.AppType.Concierge &&
                         appContext.CurrentPresenceType == Session.PresenceStateType.AWAY)
                     {
                         appContext.sendCurrentPresence();
