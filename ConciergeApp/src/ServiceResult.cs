@@ -17,7 +17,7 @@ namespace ConciergeApp {
 
 			// The "dummy" skill name is blanked on the request itself, so the caller's request
 			// changes as well as this record.
-			if(request.Skill.Name == "dummy") {
+			if(request.Skill.Name == ServiceRequest.DUMMY_SKILL) {
 				request.Skill.Name = "";
 			}
 			Skill = request.Skill;

@@ -70,7 +70,7 @@ namespace ConciergeApp.States
                 case Event.EventType.UISendCallByAppoint:
                     UISendCallByAppointEvent ev = e as UISendCallByAppointEvent;
                     // The "dummy" skill and "appoint" type mark a direct invite that has no skill.
-                    appContext.CurrentRequest = new DirectMessageRequest(ev.contactId, "dummy", appContext, DateTime.Now, "appoint");
+                    appContext.CurrentRequest = new DirectMessageRequest(ev.contactId, ServiceRequest.DUMMY_SKILL, appContext, DateTime.Now, "appoint");
                     if (log.IsInfoEnabled)
                     {
                         log.InfoFormat("invite contactId={0} directly", ev.contactId);
@@ -94,7 +94,7 @@ namespace ConciergeApp.States
                         UIJoinConferenceEvent joinConferenceEvent = (e as UIJoinConferenceEvent);
 
                         //内部状態生成
-                        appContext.CurrentRequest = new JoinRequest(joinConferenceEvent.contactId, "dummy", appContext, DateTime.Now);
+                        appContext.CurrentRequest = new JoinRequest(joinConferenceEvent.contactId, ServiceRequest.DUMMY_SKILL, appContext, DateTime.Now);
                         // Find returns null for a contact not in the list. The null then makes
                         // getCid throw inside the try, so the join message is skipped but the
                         // state still moves on.

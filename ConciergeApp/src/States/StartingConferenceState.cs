@@ -201,7 +201,7 @@ namespace ConciergeApp.States
                         {
                             log.InfoFormat("IM and status don't have skill so assigned from DUMMY_DATA, preparing to join appoint conference, other contactId={0}", joinFromContact.getCid());
                         }
-                        skillForJoin = "dummy";
+                        skillForJoin = ServiceRequest.DUMMY_SKILL;
                     }
                     //作成する内部状態はスキル情報以外は相手方と対称のために先ほどまでと状況は変わらない（先とcurrentRequestの上書きをしても何も変わらない）
                     appContext.CurrentRequest = new JoinRequest(joinFromContact.getCid(), skillForJoin, appContext, DateTime.Now);
