@@ -53,7 +53,7 @@ namespace ConciergeApp
 			}
 		}
 
-		public static DeviceInfoLoggers deviceLoggers
+		public static DeviceInfoLoggers DeviceInfoLog
 		{
 			get
 			{

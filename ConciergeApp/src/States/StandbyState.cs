@@ -38,7 +38,7 @@ namespace ConciergeApp.States
             {
                 log.Info("ContactListWindow Window Open");
             }
-            ConciergeApp.Loggers.deviceLoggers.Info(
+            ConciergeApp.Loggers.DeviceInfoLog.Info(
                 "Login"
                 , ConciergeApp.Properties.Settings.Default
                 , false

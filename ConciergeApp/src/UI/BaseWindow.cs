@@ -427,7 +427,7 @@ namespace ConciergeApp.UI
 			// Same produces no message, so nothing goes to the device log.
 			if (message != null)
 			{
-				Loggers.deviceLoggers.Info(message, ConciergeApp.Properties.Settings.Default, inMeeting);
+				Loggers.DeviceInfoLog.Info(message, ConciergeApp.Properties.Settings.Default, inMeeting);
 			}
 		}
 		#region 終了ボタン押下
