@@ -87,9 +87,9 @@ namespace ConciergeApp.Properties {
         }
         
         /// <summary>The email address or password is not valid.</summary>
-        public static string ErrorLoginIvalidAccount {
+        public static string ErrorLoginInvalidAccount {
             get {
-                return ResourceManager.GetString("ErrorLoginIvalidAccount", resourceCulture);
+                return ResourceManager.GetString("ErrorLoginInvalidAccount", resourceCulture);
             }
         }
         

@@ -344,7 +344,7 @@ namespace ConciergeApp.States
                         // ID/パスが不正※現状では使われない
                         case HttpStatusCode.Unauthorized:
                             // The comment inside says this case is not used at present.
-                            msg = Properties.Resources.ErrorLoginIvalidAccount;
+                            msg = Properties.Resources.ErrorLoginInvalidAccount;
                             break;
 
                         // Proxy認証が必要
@@ -399,7 +399,7 @@ namespace ConciergeApp.States
 
                     // 入力値不正
                     case AuthError.INVALID_PARAM:
-                        msg = Properties.Resources.ErrorLoginIvalidAccount;
+                        msg = Properties.Resources.ErrorLoginInvalidAccount;
                         break;
 
                     // 通信エラー
