@@ -147,7 +147,7 @@ namespace ConciergeApp.States
         {
             appContext.setOnFinishedSendReportCallback(null);
 
-            // ログインDidalog Close
+            // ログインDialog Close
             window.Close();
             if (log.IsInfoEnabled) log.Info("LoginIndicatorWindow Window Close");
         }
@@ -343,7 +343,6 @@ namespace ConciergeApp.States
                     {
                         // ID/パスが不正※現状では使われない
                         case HttpStatusCode.Unauthorized:
-                            // The comment inside says this case is not used at present.
                             msg = Properties.Resources.ErrorLoginInvalidAccount;
                             break;
 

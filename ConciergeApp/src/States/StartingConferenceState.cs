@@ -80,7 +80,7 @@ namespace ConciergeApp.States
                         {
                             // necessary short pause for illegal accepting [313779]
                             System.Threading.Thread.Sleep(200);
-                            // speical presence to prevent invite from other user again
+                            // special presence to prevent invite from other user again
                             appContext.CurrentPresenceType = vc_cli.Session.PresenceStateType.BUSY;
                             appContext.Conference.accept();
                             Loggers.IPBusinessLog.Info("Accept");
