@@ -349,10 +349,10 @@ namespace ConciergeApp
 
             // The invitation list window and canvas toolbox are separate windows found through
             // Application.Current.Windows, so they are closed here explicitly.
-            JoinInvitationListWindow joinInvitationButtonWindow = Enumerable.OfType<JoinInvitationListWindow>(Application.Current.Windows).FirstOrDefault();
-            if (joinInvitationButtonWindow != null)
+            JoinInvitationListWindow joinInvitationListWindow = Enumerable.OfType<JoinInvitationListWindow>(Application.Current.Windows).FirstOrDefault();
+            if (joinInvitationListWindow != null)
             {
-                joinInvitationButtonWindow.Close();
+                joinInvitationListWindow.Close();
             }
 
             DigitalCanvasToolbox canvasToolbox = Enumerable.OfType<DigitalCanvasToolbox>(Application.Current.Windows).FirstOrDefault();
@@ -389,7 +389,7 @@ namespace ConciergeApp
         {
             // Settings changes are pushed to the conference only while it is Active and no
             // settings dialog is open. Changes made in any other state are not applied here.
-            if (ingoreSettingEvent || ConferenceState != ConferenceStates.Active)
+            if (ignoreSettingEvent || ConferenceState != ConferenceStates.Active)
                 return;
 
             try
@@ -453,7 +453,7 @@ namespace ConciergeApp
 
         public IntPtr VideoAreaHandle { get; protected set; }
 
-        private bool ingoreSettingEvent = false;
+        private bool ignoreSettingEvent = false;
 
 
         #region action call back
@@ -487,13 +487,13 @@ namespace ConciergeApp
                 // This stays true while the settings dialog is open, so the per-property handler
                 // ignores the dialog's edits. The reset below runs after the catch, so a caught
                 // exception still clears it.
-                window.ingoreSettingEvent = true;
+                window.ignoreSettingEvent = true;
 
                 try
                 {
                     appContext.Conference.setCameraDevice("Dummy camera device");
 
-                    var w = new SettingWindow(appContext, window);
+                    var settingWindow = new SettingWindow(appContext, window);
 
                     if (log.IsInfoEnabled)
                         log.Info("ConferenceWindow Setting Button On Click");
@@ -503,7 +503,7 @@ namespace ConciergeApp
 
                     // OK applies the whole settings set at once. Any other result puts the camera
                     // back to Settings.CameraDevice, undoing the placeholder device set above.
-                    if (appContext.showDialog(w).Value == true)
+                    if (appContext.showDialog(settingWindow).Value == true)
                     {
                         appContext.setConferenceSettings();
                     }
@@ -519,7 +519,7 @@ namespace ConciergeApp
                             e.GetType(), e.Message);
                 }
                 
-                window.ingoreSettingEvent = false;
+                window.ignoreSettingEvent = false;
             }
         }
 
@@ -581,10 +581,10 @@ namespace ConciergeApp
             Leaving,
         }
 
-        private static void onConferenceStateChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        private static void onConferenceStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             log.DebugFormat("onConferenceStateChanged({0})", (ConferenceStates)e.NewValue);
-            ConferenceWindow window = (ConferenceWindow)obj;
+            ConferenceWindow window = (ConferenceWindow)d;
 
             JoinInvitationButtonWindow joinInvitationButtonWindow = Enumerable.OfType<JoinInvitationButtonWindow>(Application.Current.Windows).FirstOrDefault();
             JoinInvitationListWindow joinInvitationListWindow = Enumerable.OfType<JoinInvitationListWindow>(Application.Current.Windows).FirstOrDefault();
@@ -647,9 +647,9 @@ namespace ConciergeApp
             {
                 // Only the Hours, Minutes and Seconds fields are shown. Hours wraps at 24, so 25h
                 // 3m 4s displays as 01:03:04.
-                TimeSpan conferenceTimerEapsedTime = DateTime.Now - conferenceTimerStartedAt;
+                TimeSpan conferenceTimerElapsedTime = DateTime.Now - conferenceTimerStartedAt;
                 ConferenceTime.Content = String.Format("{0:00}:{1:00}:{2:00}",
-                    conferenceTimerEapsedTime.Hours, conferenceTimerEapsedTime.Minutes, conferenceTimerEapsedTime.Seconds);
+                    conferenceTimerElapsedTime.Hours, conferenceTimerElapsedTime.Minutes, conferenceTimerElapsedTime.Seconds);
             };
             conferenceTimer.Interval = new TimeSpan(0, 0, 1);
             conferenceTimerStartedAt = DateTime.Now;
