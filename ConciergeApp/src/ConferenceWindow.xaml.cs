@@ -135,7 +135,7 @@ namespace ConciergeApp
 
             if (appContext.CurrentRequest.Skill != null)
             {
-                if (!String.IsNullOrEmpty(appContext.CurrentRequest.Skill.Name) && appContext.CurrentRequest.Skill.Name != "dummy") 
+                if (!String.IsNullOrEmpty(appContext.CurrentRequest.Skill.Name) && appContext.CurrentRequest.Skill.Name != ServiceRequest.DUMMY_SKILL) 
                     DisplayContactName += " (" + AppContext.CurrentRequest.Skill.Name + ")";
             }
 
@@ -267,7 +267,7 @@ namespace ConciergeApp
             };
         }
 
-        //INitialized
+        // Initialized
         private void onWindowInitialized(object sender, EventArgs e)
         {
             // Restores the saved state before the window is first shown. The saved bounds come
@@ -448,7 +448,7 @@ namespace ConciergeApp
         }
 
 
-        // Membersect
+        // Members
         private CControlHost controlHost;
 
         public IntPtr VideoAreaHandle { get; protected set; }
@@ -503,7 +503,7 @@ namespace ConciergeApp
 
                     // OK applies the whole settings set at once. Any other result puts the camera
                     // back to Settings.CameraDevice, undoing the placeholder device set above.
-                    if (appContext.showDialog(settingWindow).Value == true)
+                    if (appContext.showDialog(settingWindow).Value)
                     {
                         appContext.setConferenceSettings();
                     }
@@ -1020,7 +1020,7 @@ namespace ConciergeApp
             WindowState = WindowState.Minimized;
         }
 
-        protected void onClickExitButton(object sender, EventArgs e)
+        protected new void onClickExitButton(object sender, EventArgs e)
         {
             if (log.IsInfoEnabled)
                 log.Info("ConferenceWindow Exit Button On Clicked");
