@@ -81,7 +81,7 @@ namespace ConciergeApp
                 // "-05:00".
                 timeDifferenceStr += timeDifference.Remove(timeDifference.LastIndexOf(":"));
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
             if (log.IsInfoEnabled) log.InfoFormat(
                 "starting {0}, version={1} TimeDifference:{2}",
                 appContext.AssemblyName.Name,
@@ -108,7 +108,7 @@ namespace ConciergeApp
             stateMachine.start();
 
             Loggers.IPBusinessLog.Info("Application Start");
-            NetworkChange.NetworkAddressChanged += (Object Object, EventArgs EventArgs) =>
+            NetworkChange.NetworkAddressChanged += (object _s, EventArgs _e) =>
             {
                 Loggers.IPBusinessLog.Info("OS Network Changed");
             };
@@ -116,8 +116,7 @@ namespace ConciergeApp
             {
                 // System information logging runs on a background thread so startup does not wait
                 // for it and it cannot keep the process alive at exit.
-                ThreadStart ts = new ThreadStart(Loggers.SysBusinessLog.Info);
-                new Thread(ts)
+                new Thread(new ThreadStart(Loggers.SysBusinessLog.Info))
                 {
                     Name = "SystemInfo Thread",
                     IsBackground = true,
