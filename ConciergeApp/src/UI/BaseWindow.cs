@@ -48,7 +48,7 @@ namespace ConciergeApp.UI
 			Closing += new System.ComponentModel.CancelEventHandler(onWindowClosing);
 			// The hooks need an HWND, so they are attached on Loaded. Both hooks run for every
 			// message this window receives.
-			Loaded += (object o, RoutedEventArgs e) =>
+			Loaded += (object sender, RoutedEventArgs e) =>
 			{
 				HwndSource source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
 				source.AddHook(new HwndSourceHook(WndProc));
@@ -175,9 +175,9 @@ namespace ConciergeApp.UI
 		/// </summary>
 		public new void Close()
 		{
-			String windowname = this.GetType().Name;
+			String windowName = this.GetType().Name;
 			if (log.IsDebugEnabled)
-				log.DebugFormat("{0} Close()", windowname);
+				log.DebugFormat("{0} Close()", windowName);
 
 			// OnWindowClosedのイベントは左クリックやX印押下での終了の場合のみ実行するのでここでフラグを変更
 			userClosed = false;
@@ -279,19 +279,19 @@ namespace ConciergeApp.UI
 		{
 			if (msg == WM_DEVICECHANGE)
 			{
-				Visual v = System.Windows.Interop.HwndSource.FromHwnd(hwnd).RootVisual;
+				Visual rootVisual = System.Windows.Interop.HwndSource.FromHwnd(hwnd).RootVisual;
 				// Only a root visual that is a BaseWindow is notified; the message is marked
 				// handled either way.
-				if (v is BaseWindow)
+				if (rootVisual is BaseWindow)
 				// キャストして
 				{
 					// 実行
-					BaseWindow w = (BaseWindow)v;
+					BaseWindow window = (BaseWindow)rootVisual;
 					// The rescan is queued at SystemIdle, so it runs after pending work instead of
 					// inside the message hook.
-					w.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle, new System.Action(() =>
+					window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle, new System.Action(() =>
 					{
-						w.onDeviceChangedEvent();
+						window.onDeviceChangedEvent();
 					}));
 				}
 				handled = true;
@@ -307,7 +307,7 @@ namespace ConciergeApp.UI
 		/// <param name="newList">新</param>
 		/// <param name="oldList">古</param>
 		/// <returns>変化（増、減、増減なし、変化あり）</returns>
-		protected DeviceIncreaseDecrease checkDeviceChaged(CDevice.CList newList, CDevice.CList oldList)
+		protected DeviceIncreaseDecrease checkDeviceChanged(CDevice.CList newList, CDevice.CList oldList)
 		{
 			// Counts are compared first; a list of the same length is checked item by item in
 			// order, so the same devices in a new order count as Changed.
@@ -375,7 +375,7 @@ namespace ConciergeApp.UI
 		/// <param name="inMeeting">会議中の場合true でない場合は false</param>
 		protected void writeDeviceLog(string deviceName, CDevice.CList newList, CDevice.CList oldList, bool inMeeting)
 		{
-			DeviceIncreaseDecrease result = checkDeviceChaged(newList, oldList);
+			DeviceIncreaseDecrease result = checkDeviceChanged(newList, oldList);
 			if (log.IsDebugEnabled)
 			{
 				log.DebugFormat("writeDeviceLog({0}) newList:{1} oldList:{2} result:{3}", deviceName, newList.Count, oldList.Count, result);

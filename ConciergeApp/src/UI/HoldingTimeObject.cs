@@ -70,10 +70,10 @@ namespace ConciergeApp.UI
             TimeSpan elapsedTime = currentTime - mStartTime;
             // Total minutes keep counting past 59, e.g. 75 s gives "01:15" and 3700 s gives
             // "61:40".
-            int Min = (int)elapsedTime.TotalMinutes;
-            int Sec =  elapsedTime.Seconds;
+            int minutes = (int)elapsedTime.TotalMinutes;
+            int seconds =  elapsedTime.Seconds;
 
-            string strTime = String.Format("{0:00}:{1:00}", Min, Sec);
+            string strTime = String.Format("{0:00}:{1:00}", minutes, seconds);
             SetValue(HoldTimeProperty, strTime);
         }
 

@@ -36,7 +36,7 @@ namespace ConciergeApp.UI.DigitalCanvas
 			DataContext = this;
 			InitializeComponent();
 			this.appContext = appContext;
-			this.Loaded += (obj, ev) =>
+			this.Loaded += (sender, e) =>
 			{
 				HwndSource source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
 				source.AddHook(new HwndSourceHook(WindowProcedure));
@@ -46,11 +46,11 @@ namespace ConciergeApp.UI.DigitalCanvas
 		/// <summary>
 		/// CanvasModeプロパティ変更通知
 		/// </summary>
-		/// <param name="obj"></param>
+		/// <param name="d"></param>
 		/// <param name="e"></param>
-		private static void onCanvasModeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+		private static void onCanvasModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			DigitalCanvasToolbox window = (DigitalCanvasToolbox)obj;
+			DigitalCanvasToolbox window = (DigitalCanvasToolbox)d;
 			IAppContext appContext = window.appContext;
 			// The Hide button state is read before refreshButtonCheck clears all three buttons, so
 			// it can be restored for Hide.
