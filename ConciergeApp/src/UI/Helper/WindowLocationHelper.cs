@@ -16,11 +16,8 @@ namespace ConciergeApp.UI.Helper
 			// Cursor.Position is in screen pixels but is assigned directly as WPF units, so the
 			// offsets are not scaled for DPI.
 			System.Drawing.Point p = WinForm.Cursor.Position;
-			int pointX = p.X + adjustPositionX;
-			int pointY = p.Y + adjustPositionY;
-
-			targetWindow.Left = pointX;
-			targetWindow.Top = pointY;
+			targetWindow.Left = p.X + adjustPositionX;
+			targetWindow.Top = p.Y + adjustPositionY;
 		}
 
 		/// <summary>
