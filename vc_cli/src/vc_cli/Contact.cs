@@ -425,12 +425,10 @@ namespace vc_cli
             public Builder()
             {
 
-                string str = "";
-
-                this.m_jid = str;
-                this.m_cid = str;
-                this.m_name = str;
-                this.m_nameKana = str;
+                this.m_jid = "";
+                this.m_cid = "";
+                this.m_name = "";
+                this.m_nameKana = "";
                 // With no setters called, a built contact is OFFLINE with state BOTH and an empty
                 // extended status.
                 this.m_presenceType = Session.PresenceStateType.OFFLINE;
